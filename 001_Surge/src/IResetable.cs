@@ -1,0 +1,10 @@
+namespace Surge
+{
+	/// <summary>
+	/// Puts an object back in its starting state.
+	/// </summary>
+	public interface IResetable
+	{
+		void Reset();
+	}
+}
