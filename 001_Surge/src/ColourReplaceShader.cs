@@ -89,7 +89,7 @@ namespace Surge
 			                                 VertexFormat.Float4,
 			                                 VertexFormat.Float2,
 			                                 VertexFormat.Float4,
-			                                 VertexFormat.Float1);
+			                                 VertexFormat.Float);
 			
 			vertex_buffer.SetIndices(index_buffer);
 			vertex_buffer.SetVertices(vertices, 0, 0, BATCH_COUNT*4);

@@ -245,32 +245,32 @@ namespace Surge
             // a larger array.
             render_lists = new RenderList[10];
 
-            render_lists[ShaderManager.SIMPLE] = new RenderList();
-            render_lists[ShaderManager.SIMPLE].shader = ShaderManager.Instance.simple_shader;
+            render_lists[ShaderDefinitions.ID_SIMPLE] = new RenderList();
+            render_lists[ShaderDefinitions.ID_SIMPLE].shader = ShaderManager.Instance.simple_shader;
 
-            render_lists[ShaderManager.TEXTURE] = new RenderListTexture();
-            render_lists[ShaderManager.TEXTURE].shader = ShaderManager.Instance.texture_shader;
+            render_lists[ShaderDefinitions.ID_TEXTURE] = new RenderListTexture();
+            render_lists[ShaderDefinitions.ID_TEXTURE].shader = ShaderManager.Instance.texture_shader;
 
-            render_lists[ShaderManager.LINE] = new RenderList();
-            render_lists[ShaderManager.LINE].shader = ShaderManager.Instance.line_shader;
+            render_lists[ShaderDefinitions.ID_LINE] = new RenderList();
+            render_lists[ShaderDefinitions.ID_LINE].shader = ShaderManager.Instance.line_shader;
 
-            render_lists[ShaderManager.FONT] = new RenderList();
-            render_lists[ShaderManager.FONT].shader = ShaderManager.Instance.font_shader;
+            render_lists[ShaderDefinitions.ID_FONT] = new RenderList();
+            render_lists[ShaderDefinitions.ID_FONT].shader = ShaderManager.Instance.font_shader;
 
-            render_lists[ShaderManager.POINT] = new RenderList();
-            render_lists[ShaderManager.POINT].shader = ShaderManager.Instance.point_shader;
+            render_lists[ShaderDefinitions.ID_POINT] = new RenderList();
+            render_lists[ShaderDefinitions.ID_POINT].shader = ShaderManager.Instance.point_shader;
 
-            render_lists[ShaderManager.TRI] = new RenderList();
-            render_lists[ShaderManager.TRI].shader = ShaderManager.Instance.tri_shader;
+            render_lists[ShaderDefinitions.ID_TRI] = new RenderList();
+            render_lists[ShaderDefinitions.ID_TRI].shader = ShaderManager.Instance.tri_shader;
 
-            render_lists[ShaderManager.OFF_SCREEN] = new RenderList();
-            render_lists[ShaderManager.OFF_SCREEN].shader = ShaderManager.Instance.off_shader;
+            render_lists[ShaderDefinitions.ID_OFF] = new RenderList();
+            render_lists[ShaderDefinitions.ID_OFF].shader = ShaderManager.Instance.off_shader;
 
-            render_lists[ShaderManager.REPLACE] = new RenderList();
-            render_lists[ShaderManager.REPLACE].shader = ShaderManager.Instance.replace_shader;
+            render_lists[ShaderDefinitions.ID_REPLACE] = new RenderList();
+            render_lists[ShaderDefinitions.ID_REPLACE].shader = ShaderManager.Instance.replace_shader;
 
-            render_lists[ShaderManager.COLOUR] = new RenderList();
-            render_lists[ShaderManager.COLOUR].shader = ShaderManager.Instance.colour_shader;
+            render_lists[ShaderDefinitions.ID_COLOUR] = new RenderList();
+            render_lists[ShaderDefinitions.ID_COLOUR].shader = ShaderManager.Instance.colour_shader;
         }
 
         public void Render(GraphicsContext graphics, Camera2D camera, uint flags)
@@ -279,31 +279,31 @@ namespace Surge
 			// Pass order is draw order: off-screen targets first, then simple, line, replace,
 			// colour, texture, point, tri, with fonts last so text sits on top of everything else
 			// in the layer.
-			render_lists [ShaderManager.OFF_SCREEN].Render (graphics, camera, flags);
+			render_lists [ShaderDefinitions.ID_OFF].Render (graphics, camera, flags);
 			Time.Poll_Perf_Timer ("    shader: off screen", 32);
 			
-			render_lists [ShaderManager.SIMPLE].Render (graphics, camera, flags);
+			render_lists [ShaderDefinitions.ID_SIMPLE].Render (graphics, camera, flags);
 			Time.Poll_Perf_Timer ("    shader: simple", 32);
 			
-			render_lists [ShaderManager.LINE].Render (graphics, camera, flags);
+			render_lists [ShaderDefinitions.ID_LINE].Render (graphics, camera, flags);
 			Time.Poll_Perf_Timer ("    shader: line", 32);
 			
-			render_lists [ShaderManager.REPLACE].Render (graphics, camera, flags);
+			render_lists [ShaderDefinitions.ID_REPLACE].Render (graphics, camera, flags);
 			Time.Poll_Perf_Timer ("    shader: replace", 32);
 			
-			render_lists [ShaderManager.COLOUR].Render (graphics, camera, flags);
+			render_lists [ShaderDefinitions.ID_COLOUR].Render (graphics, camera, flags);
 			Time.Poll_Perf_Timer ("    shader: colour", 32);
 			
-			render_lists [ShaderManager.TEXTURE].Render (graphics, camera, flags);
+			render_lists [ShaderDefinitions.ID_TEXTURE].Render (graphics, camera, flags);
 			Time.Poll_Perf_Timer ("    shader: texture", 32);
 			
-			render_lists [ShaderManager.POINT].Render (graphics, camera, flags);
+			render_lists [ShaderDefinitions.ID_POINT].Render (graphics, camera, flags);
 			Time.Poll_Perf_Timer ("    shader: point", 32);
 			
-			render_lists [ShaderManager.TRI].Render (graphics, camera, flags);
+			render_lists [ShaderDefinitions.ID_TRI].Render (graphics, camera, flags);
 			Time.Poll_Perf_Timer ("    shader: tri", 32);
 			
-			render_lists [ShaderManager.FONT].Render (graphics, camera, flags);
+			render_lists [ShaderDefinitions.ID_FONT].Render (graphics, camera, flags);
 			Time.Poll_Perf_Timer ("    shader: font", 32);
 			
         }

@@ -147,7 +147,7 @@ namespace Surge
                 // Each list gets a depth range after the previous one; a list returning 3 moves
                 // the next start by 4, so lists never share depths.
                 display_lists[i].Depth = next_depth;
-                next_depth += display_lists[i].Pre_Render() + 1;
+                next_depth += display_lists[i].Pre_Render(display_lists[i].Camera, true, true) + 1;
             }
 
             Time.Poll_Perf_Timer("pre render", 1u);

@@ -42,7 +42,7 @@ namespace Surge
 
             // Off-screen passes draw opaque with no blending; on-screen passes use standard alpha
             // blending. Depth testing is off in both.
-            if ((flags & RenderControl.FLAG_OFF_SCREEN) != 0)
+            if ((flags & RenderControl.RENDER_FLAG_OFF_SCREEN) != 0)
             {
                 graphics.Enable(EnableMode.Blend, false);
                 graphics.Enable(EnableMode.DepthTest, false);
@@ -80,7 +80,7 @@ namespace Surge
                     // this is not how you want to do it in practice! Performance is not great
                     font_plotter.PopulateBuffer(); // Force a new population of the buffer. We have to do this because the texts wvp matrix has changed and all the pixel locations must be updated.
 
-                    if ((flags & RenderControl.FLAG_OFF_SCREEN) != 0)
+                    if ((flags & RenderControl.RENDER_FLAG_OFF_SCREEN) != 0)
                     {
                         // In the off-screen pass every channel, alpha included, is scaled by 0.6.
                         program.SetUniformValue(1, (new float []{font_plotter.colour[0] * 0.6f, font_plotter.colour[1] * 0.6f, font_plotter.colour[2] * 0.6f, font_plotter.colour[3] * 0.6f}));

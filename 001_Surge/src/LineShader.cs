@@ -38,7 +38,7 @@ namespace Surge
             // Lines are never blended. Depth testing is on only for the on-screen pass.
             graphics.Enable(EnableMode.Blend, false);
 
-            if ((flags & RenderControl.FLAG_OFF_SCREEN) != 0)
+            if ((flags & RenderControl.RENDER_FLAG_OFF_SCREEN) != 0)
                 graphics.Enable(EnableMode.DepthTest, false);
             else
                 graphics.Enable(EnableMode.DepthTest);
@@ -62,7 +62,7 @@ namespace Surge
                     Set_WVP(ref wvp);
 
                     // Each pass can use a different line width and colour for the same line.
-                    if ((flags & RenderControl.FLAG_OFF_SCREEN) != 0)
+                    if ((flags & RenderControl.RENDER_FLAG_OFF_SCREEN) != 0)
                         graphics.SetLineWidth(line_string.off_screen_width);
                     else
                         graphics.SetLineWidth(line_string.screen_width);
@@ -72,7 +72,7 @@ namespace Surge
 
                     graphics.SetVertexBuffer(0, (client as IVertexDisplay).Vertices);
 
-                    if ((flags & RenderControl.FLAG_OFF_SCREEN) != 0)
+                    if ((flags & RenderControl.RENDER_FLAG_OFF_SCREEN) != 0)
                         program.SetUniformValue(1, line_string.colour);
                     else
                         program.SetUniformValue(1, line_string.on_screen_colour);

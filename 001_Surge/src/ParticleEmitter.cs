@@ -5,22 +5,6 @@ using Sce.PlayStation.Core;
 namespace Surge
 {
 	/// <summary>
-	/// Holds every argument of a deferred Emit_String call until earlier text has timed out.
-	/// </summary>
-	struct StringQueueItem
-	{
-		public string message;
-		public string message2;
-		public string message3;
-		public int sound_id;
-		public bool effects;
-		public uint colour;
-		public uint colour2;
-		public int font2;
-		public bool pop;
-	}
-	
-	/// <summary>
 	/// Spawns sparks, text and anims at positions drawn from its zone, through the manager it was
 	/// added to.
 	/// </summary>

@@ -64,6 +64,7 @@ namespace Surge
             off_shader.Init();
             point_shader.Init();
             tri_shader.Init();
+            replace_shader.Init();
             colour_shader.Init();
             blur_shader.Init();
         }

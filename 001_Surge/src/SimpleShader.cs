@@ -39,7 +39,7 @@ namespace Surge
             LinkedList<IShaderClient>.Enumerator enumerator = list.GetEnumerator();
 
             // Depth testing is off for off-screen passes and on for screen passes.
-            if ((flags & RenderControl.FLAG_OFF_SCREEN) != 0)
+            if ((flags & RenderControl.RENDER_FLAG_OFF_SCREEN) != 0)
                 graphics.Enable(EnableMode.DepthTest, false);
             else
                 graphics.Enable(EnableMode.DepthTest);

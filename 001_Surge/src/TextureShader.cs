@@ -144,7 +144,7 @@ namespace Surge
 
             graphics.SetBlendFunc(BlendFuncMode.Add, BlendFuncFactor.SrcAlpha, BlendFuncFactor.OneMinusSrcAlpha);
 
-			if ((flags & RenderControl.FLAG_OFF_SCREEN) != 0)
+			if ((flags & RenderControl.RENDER_FLAG_OFF_SCREEN) != 0)
                 graphics.Enable(EnableMode.DepthTest, false);
             else
 				graphics.Enable(EnableMode.DepthTest, false);

@@ -14,7 +14,9 @@ namespace Surge
 	/// must create it before Dispose is called.
 	/// </summary>
 	public abstract class VertexDisplay	:	IShaderClient,
-											IVertexDisplay
+											IVertexDisplay,
+											ITouchClient,
+											IDisplay
 	{
 		public event EventHandler<TouchEventArgs>	touch_handler;
 

@@ -143,7 +143,7 @@ public class CreditsMenu : SurgeMenuScreen
 			
 			fp.PositionX = Definitions.Width * 0.5f;
 			
-			fp.align = QuadAlign.CENTRE;
+			fp.align = QuadAlign.Centre;
 			fp.Set_String(cl.text);
 			cl.display = fp;
 			

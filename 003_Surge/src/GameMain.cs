@@ -138,23 +138,23 @@ namespace Surge
 			Time.game_delta = game_time - Time.prev_game_time;
 			Time.prev_game_time = game_time;
 			
-			Time.Update_Perf_Tick();
+			Time.Update_Perf_Tick(8u);
 			
 			debug.Update();
 			
-			Time.Poll_Perf_Timer("debug");
+			Time.Poll_Perf_Timer("debug", 8u);
 			
 			menus.Update();
 			
-			Time.Poll_Perf_Timer("menus");
+			Time.Poll_Perf_Timer("menus", 8u);
 			
 			PopupManager.Update();
 			
-			Time.Poll_Perf_Timer("popup");
+			Time.Poll_Perf_Timer("popup", 8u);
 			
 			surge.Update();
 			
-			Time.Poll_Perf_Timer("surge");
+			Time.Poll_Perf_Timer("surge", 8u);
 		}
 		
 		/// <summary>

@@ -92,7 +92,7 @@ namespace Surge
 			
 			message_field = new FontPlotter();
 			message_field.PositionX = Definitions.Width * 0.5f;
-			message_field.align = QuadAlign.LEFT;
+			message_field.align = QuadAlign.Left;
 			message_field.font_id = 4;
 			
 			new_score_label_field = new FontPlotter();
@@ -112,7 +112,7 @@ namespace Surge
 			
 			new_score_field = new FontPlotter();
 			new_score_field.PositionX = Definitions.Width * 0.7f;
-			new_score_field.align = QuadAlign.RIGHT;
+			new_score_field.align = QuadAlign.Right;
 			new_score_field.PositionY = new_score_label_field.PositionY;
 			new_score_field.font_id = 3;
 			// Monospaced digits keep the right-aligned score from jittering as its digit widths
@@ -121,7 +121,7 @@ namespace Surge
 			
 			prev_score_field = new FontPlotter();
 			prev_score_field.PositionX = new_score_field.PositionX;
-			prev_score_field.align = QuadAlign.RIGHT;
+			prev_score_field.align = QuadAlign.Right;
 			prev_score_field.PositionY = prev_score_label_field.PositionY;
 			prev_score_field.font_id = 3;
 			// This uses the new-score field's font id. Both fields use font 3, so the digit width
@@ -131,7 +131,7 @@ namespace Surge
 			tip_field = new FontPlotter();
 			tip_field.PositionX = Definitions.Width * 0.5f;
 			tip_field.PositionY = Definitions.Height * 0.83f;
-			tip_field.align = QuadAlign.LEFT;
+			tip_field.align = QuadAlign.Left;
 			tip_field.font_id = 5;
 			tip_field.Set_Multiline(true);
 			tip_field.Set_Width(Definitions.Width * 0.9f);

@@ -34,13 +34,13 @@ namespace Surge {
 
 			dash1 = new FontPlotter();
 			dash1.font_id = body_field.font_id;
-			dash1.align = QuadAlign.RIGHT;
+			dash1.align = QuadAlign.Right;
 			dash1.PositionX = body_field.PositionX;
 			dash1.ScaleX = field2.ScaleY = body_field.ScaleX;
 
 			dash2 = new FontPlotter();
 			dash2.font_id = body_field.font_id;
-			dash2.align = QuadAlign.RIGHT;
+			dash2.align = QuadAlign.Right;
 			dash2.PositionX = body_field.PositionX;
 			dash2.ScaleX = field2.ScaleY = body_field.ScaleX;
 

@@ -1,4 +1,3 @@
-using JLib;
 
 namespace Surge
 {
@@ -42,7 +41,7 @@ namespace Surge
             tip_field = new FontPlotter();
             tip_field.PositionX = Definitions.Width * 0.5f;
             tip_field.PositionY = Definitions.Height * 0.83f;
-            tip_field.align = QuadAlign.NONE;
+            tip_field.align = QuadAlign.None;
             tip_field.font_id = 5;
             tip_field.Set_Multiline(true);
             tip_field.Set_Width(Definitions.Width * 0.9f);

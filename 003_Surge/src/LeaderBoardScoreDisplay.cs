@@ -3,10 +3,7 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 
-using JLib;
-using JLib.UI;
 
-using Next3D = Sce.PlayStation.HighLevel.GameEngine3D;
 
 namespace Surge
 {
@@ -34,7 +31,7 @@ namespace Surge
 
 			// Rows step by 6 px less than the font's character height.
 			this.height = FontManager.Instance.Get_Font_Map(font_id).CharPixelHeight - 6;
-			this.score_field.align = QuadAlign.LEFT;
+			this.score_field.align = QuadAlign.Left;
 
 			// A fixed digit width keeps score digits lined up from row to row.
 			this.score_field.Set_Force_Monospace(true, FontManager.Instance.Get_Font_Map(font_id).Get_Numbers_Char_Width() - 2);

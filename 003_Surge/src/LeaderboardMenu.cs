@@ -7,7 +7,6 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Input;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Environment;
-using JLib;
 using Online;
 
 namespace Surge
@@ -72,14 +71,14 @@ namespace Surge
 
             loading_field = new FontPlotter();
             loading_field.font_id = 4;
-            loading_field.align = QuadAlign.NONE;
+            loading_field.align = QuadAlign.None;
             loading_field.Set_String("#LOADING#");
             loading_field.PositionX = Definitions.Width * 0.5f;
             loading_field.PositionY = Definitions.Height * 0.5f;
 
             error_field = new FontPlotter();
             error_field.font_id = 3;
-            error_field.align = QuadAlign.NONE;
+            error_field.align = QuadAlign.None;
             error_field.Set_String("#ERROR_CONNECTING#");
             error_field.PositionX = Definitions.Width * 0.5f;
             error_field.PositionY = Definitions.Height * 0.35f;
@@ -88,7 +87,7 @@ namespace Surge
 
             error_score_field = new FontPlotter();
             error_score_field.font_id = 4;
-            error_score_field.align = QuadAlign.NONE;
+            error_score_field.align = QuadAlign.None;
             error_score_field.PositionX = Definitions.Width * 0.5f;
 
             up_button = new MenuButtonArrow();
@@ -132,7 +131,7 @@ namespace Surge
         private void Handle_Down_Touch(object sender, TouchEventArgs e)
         {
             // Paging acts only when the touch ends, so one tap moves one page.
-            if (e.touch_type == TouchEventType.END)
+            if (e.touch_type == TouchEventType.TOUCH_TAP)
             {
                 // There is no upper check here. Check_Current_Page clamps to the last page once it
                 // is known.
@@ -142,7 +141,7 @@ namespace Surge
         }
         private void Handle_Up_Touch(object sender, TouchEventArgs e)
         {
-            if (e.touch_type == TouchEventType.END)
+            if (e.touch_type == TouchEventType.TOUCH_TAP)
             {
                 if (current_page > 0)
                 {
@@ -252,11 +251,10 @@ namespace Surge
                 if (ScoreManager.Got_Last_Page())
                 {
                     // Asking past the known end snaps back to the last page, which is already
-                    // cached. If Last_Page is -1 because the board is empty, this would ask for
-                    // page -1.
+                    // cached; page 0 when Last_Page is -1 because the board is empty.
                     if (ScoreManager.Last_Page() < current_page)
                     {
-                        current_page = ScoreManager.Last_Page();
+                        current_page = Math.Max(ScoreManager.Last_Page(), 0);
                         Display_Current_Page();
                         return;
                     }
@@ -280,10 +278,10 @@ namespace Surge
             // last page.
             down_button.Enabled = ScoreManager.Got_Last_Page() ? current_page < ScoreManager.Last_Page() : true;
 
-            List<highscore> scores = ScoreManager.Get_Scores(current_page);
+            List<Online.highscore> scores = ScoreManager.Get_Scores(current_page);
             // A blank highscore stands in when there is no online score, so the rank comparison
             // below has something to test.
-            highscore user = new highscore();
+            Online.highscore user = new Online.highscore();
             if (ScoreManager.Got_Online_Score)
                 user = ScoreManager.Get_Online_Score();
             for (int i = 0; i < score_displays.Count; i++)

@@ -4,7 +4,6 @@ using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Environment;
 using Sce.PlayStation.Core.Input;
-using JLib.IO;
 using Online;
 
 namespace Surge
@@ -169,7 +168,7 @@ namespace Surge
 			
 			Console.WriteLine("Save data");
 			
-			OnlineManager.instance.Connect("http://scores.example/surge/");
+			OnlineManager.instance.Connect(System.Environment.GetEnvironmentVariable("SURGE_SCORE_URL") ?? "http://scores.example/surge/");
 			
 			Console.WriteLine("Online");
 			
@@ -193,23 +192,23 @@ namespace Surge
 			
 			OnlineManager.instance.Update();
 			
-			Time.Poll_Perf_Timer("touch");
+			Time.Poll_Perf_Timer("touch", 8u);
 			
 			//update sound
 			SoundManager.Update();
 			
-			Time.Poll_Perf_Timer("sound");
+			Time.Poll_Perf_Timer("sound", 8u);
 			
 			//do system stuff
 			SystemEvents.CheckEvents();
 			
-			Time.Poll_Perf_Timer("system events");
+			Time.Poll_Perf_Timer("system events", 8u);
 			
 			//update game
 
 			game_main.Update();
 			
-			Time.Poll_Perf_Timer("game update");
+			Time.Poll_Perf_Timer("game update", 8u);
 			
 			// Mask bit 8 turns on the update timing printout and bit 16 the render timing
 			// printout.

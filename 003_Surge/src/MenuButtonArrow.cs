@@ -3,10 +3,7 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 
-using JLib;
-using JLib.UI;
 
-using Next3D = Sce.PlayStation.HighLevel.GameEngine3D;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Input;
 
@@ -45,13 +42,13 @@ namespace Surge
 						this.arrow.Rotation = 0;
 						break;
 					case ArrowDirection.RIGHT:
-						this.arrow.Rotation = (float)JMath.PI;
+						this.arrow.Rotation = (float)FMath.PI;
 						break;
 					case ArrowDirection.UP:
-						this.arrow.Rotation = (float)JMath.PI * 0.5f;
+						this.arrow.Rotation = (float)FMath.PI * 0.5f;
 						break;
 					case ArrowDirection.DOWN:
-						this.arrow.Rotation = (float)JMath.PI * -0.5f;
+						this.arrow.Rotation = (float)FMath.PI * -0.5f;
 						break;
 				}
 			}

@@ -273,7 +273,7 @@ namespace Surge {
 			px = FMath.Min(Definitions.Width, px);
 			float py = FMath.Max(0f, touch.current_screen_y);
 			py = FMath.Min(Definitions.Height, py);
-			if (e.touch_type == TouchEventType.DOWN) {
+			if (e.touch_type == TouchEventType.TOUCH_DOWN) {
 				// Ignores a repeated DOWN for a touch that already has a strand, so no touch ever
 				// gets two.
 				if (!Got_Touch(e.touch_id)) {
@@ -283,9 +283,9 @@ namespace Surge {
 					int colour = reference.hit_on_touch && reference.current_hit is QuadTexture ? 4 : JMath.RandomI(GameDefinitions.COLOUR_COUNT - 1) + 1;
 					Add_Touch(e.touch_id, px, py, colour);
 				}
-			} else if (e.touch_type == TouchEventType.MOVE) {
+			} else if (e.touch_type == TouchEventType.TOUCH_MOVE) {
 				Update_Touch(e.touch_id, px, py);
-			} else if (e.touch_type == TouchEventType.UP) {
+			} else if (e.touch_type == TouchEventType.TOUCH_UP) {
 				Remove_Touch(e.touch_id);
 			}
 		}

@@ -3,23 +3,12 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Environment;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Input;
-using Sce.PlayStation.HighLevel.UI;
 
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 
-using JLib;
-using JLib.UI;
 
-using Sce.PlayStation.HighLevel.Model;
 
-using Sce.PlayStation.HighLevel.GameEngine3D;
-using Sce.PlayStation.HighLevel.GameEngine3D.Base;
-using Sce.PlayStation.HighLevel.GameEngine3D.Primitives;
-using Sce.PlayStation.HighLevel.GameEngine3D.Effect;
-using Music = Sce.PlayStation.HighLevel.Model.Music;
-using Sound = Sce.PlayStation.HighLevel.Model.Sound;
-using SoundPlayer = Sce.PlayStation.HighLevel.Model.SoundPlayer;
 
 using Sce.PlayStation.Core.Imaging;
 
@@ -58,45 +47,45 @@ namespace Surge
 			// sender.
 			this.tex_velocity.touch_enabled = true;
 			this.tex_velocity.touch_handler += this.Handle_Banner_Tap;
-			this.tex_velocity.AlignV = QuadAlign.TOP;
+			this.tex_velocity.AlignV = QuadAlign.Top;
 			this.tex_velocity.Texture = TextureDefinitions.ID_MORE_VELOCITY;
 			this.tex_velocity.PositionX = pos_x;
 
 			this.tex_coconut = new QuadTexture();
 			this.tex_coconut.touch_enabled = true;
 			this.tex_coconut.touch_handler += this.Handle_Banner_Tap;
-			this.tex_coconut.AlignV = QuadAlign.TOP;
+			this.tex_coconut.AlignV = QuadAlign.Top;
 			this.tex_coconut.Texture = TextureDefinitions.ID_MORE_COCONUT;
 			this.tex_coconut.PositionX = pos_x;
 
 			this.tex_fuel = new QuadTexture();
 			this.tex_fuel.touch_enabled = true;
 			this.tex_fuel.touch_handler += this.Handle_Banner_Tap;
-			this.tex_fuel.AlignV = QuadAlign.TOP;
+			this.tex_fuel.AlignV = QuadAlign.Top;
 			this.tex_fuel.Texture = TextureDefinitions.ID_MORE_FUEL;
 			this.tex_fuel.PositionX = pos_x;
 
 			this.field_velocity = new FontPlotter();
 			this.field_velocity.font_id = font_id;
-			this.field_velocity.align = QuadAlign.CENTER;
+			this.field_velocity.align = QuadAlign.Centre;
 			this.field_velocity.PositionX = pos_x;
 			this.field_velocity.Set_String("#VELOCITY#");
 
 			this.field_coconut = new FontPlotter();
 			this.field_coconut.font_id = font_id;
-			this.field_coconut.align = QuadAlign.CENTER;
+			this.field_coconut.align = QuadAlign.Centre;
 			this.field_coconut.PositionX = pos_x;
 			this.field_coconut.Set_String("#COCONUT_DODGE#");
 
 			this.field_fuel = new FontPlotter();
 			this.field_fuel.font_id = font_id;
-			this.field_fuel.align = QuadAlign.CENTER;
+			this.field_fuel.align = QuadAlign.Centre;
 			this.field_fuel.PositionX = pos_x;
 			this.field_fuel.Set_String("#FUEL_TIRACAS#");
 
 			this.also_by_field = new FontPlotter();
 			this.also_by_field.font_id = 6;
-			this.also_by_field.align = QuadAlign.CENTER;
+			this.also_by_field.align = QuadAlign.Centre;
 			this.also_by_field.PositionX = pos_x;
 			this.also_by_field.Set_String("#ALSO_BY_ELRATOR#");
 
@@ -125,7 +114,7 @@ namespace Surge
 		private void Handle_Banner_Tap(object sender, TouchEventArgs e)
 		{
 			// Acts only on release.
-			if (e.touch_type == TouchEventType.UP)
+			if (e.touch_type == TouchEventType.TOUCH_UP)
 			{
 				// The trophy is awarded before the browser opens; repeat taps are ignored by
 				// Award_Trophy.

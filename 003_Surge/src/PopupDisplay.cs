@@ -1,4 +1,3 @@
-using JLib;
 
 namespace Surge
 {
@@ -39,7 +38,7 @@ namespace Surge
 
             field = new FontPlotter();
             field.PositionX = x;
-            field.alignV = QuadAlign.NONE;
+            field.alignV = QuadAlign.None;
             field.font_id = 5;
 
             container.Add_Child(back);

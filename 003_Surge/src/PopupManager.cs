@@ -1,7 +1,6 @@
 using System;
 using Sce.PlayStation.Core;
 
-using JLib;
 
 namespace Surge
 {

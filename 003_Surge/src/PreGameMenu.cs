@@ -1,4 +1,3 @@
-using JLib;
 using Online;
 
 namespace Surge
@@ -29,7 +28,7 @@ namespace Surge
             base.Build();
 
             head_field = new FontPlotter();
-            head_field.align = QuadAlign.NONE;
+            head_field.align = QuadAlign.None;
             head_field.font_id = 4;
             head_field.PositionX = Definitions.Width * 0.5f;
             head_field.PositionY = Definitions.Height * 0.25f;
@@ -51,7 +50,7 @@ namespace Surge
             score_back = new QuadSimple();
             // The colour is ARGB, a translucent black strip behind the score line.
             score_back.Set_Colour(0x99000000);
-            score_back.AlignV = QuadAlign.MAX;
+            score_back.AlignV = QuadAlign.Max;
             score_back.SetWidth(Definitions.Width);
             score_back.SetHeight(back_height);
             score_back.PositionX = Definitions.Width * 0.5f;
@@ -89,13 +88,13 @@ namespace Surge
                     target_name_field.Set_String(ScoreManager.Get_Name_To_Beat());
                     target_name_field.Visible = true;
                     target_field.PositionX = Definitions.Width * 0.75f;
-                    target_field.align = QuadAlign.MAX;
+                    target_field.align = QuadAlign.Max;
                 }
                 else
                 {
                     target_name_field.Visible = false;
                     target_field.PositionX = Definitions.Width * 0.5f;
-                    target_field.align = QuadAlign.NONE;
+                    target_field.align = QuadAlign.None;
                 }
             }
             else

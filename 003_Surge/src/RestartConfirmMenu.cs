@@ -1,4 +1,3 @@
-using JLib;
 
 namespace Surge
 {
@@ -31,7 +30,7 @@ namespace Surge
             container.Remove_Child(title_quad);
 
             message_field = new FontPlotter();
-            message_field.align = QuadAlign.NONE;
+            message_field.align = QuadAlign.None;
             message_field.PositionX = Definitions.Width * 0.5f;
             message_field.font_id = 0;
 
@@ -47,8 +46,8 @@ namespace Surge
             container.Add_Child(message_field);
 
             // The second argument appears to be a fraction of screen height, putting Yes above No.
-            yes_button = Create_Button("#YES#", 0.545f);
-            no_button = Create_Button("#NO#", 0.69f);
+            yes_button = Create_Button("#YES#", 0.545f, 1.0f);
+            no_button = Create_Button("#NO#", 0.69f, 1.0f);
         }
 
         protected override void Handle_Button_Tap(object sender, TouchEventArgs args)

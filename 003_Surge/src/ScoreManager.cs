@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Sce.PlayStation.Core;
-using JLib;
-using JLib.WAMPCommunications;
 using Online;
 
 namespace Surge
@@ -37,8 +35,8 @@ namespace Surge
         private static bool got_current_user_score = false;
         private static bool getting_current_user_score = false;
         private static bool no_user_score = false;
-        private static highscore user_score;
-        private static List<highscore> around_list;
+        private static Online.highscore user_score;
+        private static List<Online.highscore> around_list;
 
         private static HighscoreList current_list;
         private static bool got_last_page;
@@ -74,7 +72,7 @@ namespace Surge
                 else return false;
             }
         }
-        public static highscore Get_Online_Score()
+        public static Online.highscore Get_Online_Score()
         {
             return user_score;
         }
@@ -117,7 +115,7 @@ namespace Surge
             else
                 return "";
         }
-        public static highscore Get_Highscore_to_Beat()
+        public static Online.highscore Get_Highscore_to_Beat()
         {
             // This has no guard. around_list is null until a successful around-me reply, so
             // callers must check Got_Online_Score first.
@@ -169,7 +167,7 @@ namespace Surge
             }
             return false;
         }
-        public static List<highscore> Get_Scores(int page)
+        public static List<Online.highscore> Get_Scores(int page)
         {
             // Callers must check Got_Scores first, because current_list may be null.
             return current_list.Get_Page(page);
@@ -245,8 +243,8 @@ namespace Surge
                     }
                 }
                 // An empty reply keeps the previous pages, so a page already displayed is not
-                // lost.
-                if(response.highscores.Count != 0)
+                // lost; with none yet (an empty board) the empty page is kept.
+                if(response.highscores.Count != 0 || current_list == null)
                     current_list = list;
             }
             else
@@ -268,7 +266,7 @@ namespace Surge
             bool failed = false;
             if (trans.succeeded)
             {
-                if (trans.count > 0)
+                if (response.highscores.Count > 0)
                 {
                     // A one-entry reply means the player has no row ahead of them, so the player
                     // is entry 0. Otherwise the player is entry 1, after the row ahead.
@@ -322,10 +320,10 @@ namespace Surge
             {
                 got_current_user_score = false;
 
-                // NO_ROWS means the player has no score, which is not an error, so listeners are
+                // NOT_FOUND means the player has no score, which is not an error, so listeners are
                 // still notified. Other errors stay silent and leave Need_Online_Score true for a
                 // retry.
-                if (trans.errorCode == ErrorCode.NO_ROWS)
+                if (trans.errorCode == Errors.NOT_FOUND)
                 {
                     no_user_score = true;
                 }
@@ -371,7 +369,7 @@ namespace Surge
             public int start_index;
             public int request_length;
 
-            public List<highscore> highscores;
+            public List<Online.highscore> highscores;
 
             /// <summary>
             /// Integer division maps a start index to its page. For example, index 25 gives page 2.
@@ -386,7 +384,7 @@ namespace Surge
 
             #region Methods
 
-            public List<highscore> Get_Page(int page)
+            public List<Online.highscore> Get_Page(int page)
             {
                 int sub_start = (page - start_page) * STRIDE;
                 // The final page may be partial. For example, 23 scores held from page 0 make page

@@ -73,7 +73,7 @@ public class SoundSlider
 		
 	private void Slide_Handle_Touch(object sender, TouchEventArgs args)
 	{
-		if (args.touch_type == TouchEventType.TOUCH) {
+		if (args.touch_type == TouchEventType.TOUCH_DOWN) {
 			Start_Drag(args.touch_id);
 		}
 	}
@@ -82,7 +82,7 @@ public class SoundSlider
 	private void Handle_Drag_Global_Touch(object sender, TouchEventArgs args)
 	{
 		if (args.touch_id == drag_id && dragging) {
-			if (args.touch_type == TouchEventType.TOUCH_END) {
+			if (args.touch_type == TouchEventType.TOUCH_UP) {
 				// stop tapping
 				Stop_Drag();
 			} else if (args.touch_type == TouchEventType.TOUCH_MOVE) {

@@ -4,11 +4,8 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 
-using JLib;
-using JLib.UI;
 using Sce.PlayStation.Core.Graphics;
 
-using Next3D = Sce.PlayStation.HighLevel.GameEngine3D;
 
 namespace Surge
 {

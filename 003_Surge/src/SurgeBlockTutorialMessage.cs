@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using JLib;
 using Sce.PlayStation.Core.Graphics;
 
 namespace Surge
@@ -62,8 +61,8 @@ namespace Surge
 
 			back = new QuadSimple();
 			back.Set_Colour(0xAA000000);
-			back.AlignH = QuadAlign.CENTRE;
-			back.AlignV = QuadAlign.BOTTOM;
+			back.AlignH = QuadAlign.Centre;
+			back.AlignV = QuadAlign.Bottom;
 			back.SetWidth(Definitions.Width);
 			back.SetHeight(Definitions.Height);
 			back.touch_enabled = true;
@@ -83,7 +82,7 @@ namespace Surge
 			tile.varying_texture = true;
 
 			title_field = new FontPlotter();
-			title_field.alignV = QuadAlign.TOP;
+			title_field.alignV = QuadAlign.Top;
 			body_field = new FontPlotter();
 
 			ok_button = new MenuButton();
@@ -241,7 +240,7 @@ namespace Surge
 		private void Handle_Back_Touch(object sender, TouchEventArgs e)
 		{
 			// Only touch release advances, so one tap marks exactly one tutorial.
-			if (e.touch_type == TouchEventType.UP)
+			if (e.touch_type == TouchEventType.TOUCH_TAP)
 			{
 				GameDefinitions.BLOCK_TUTORIALS[type_texts[current_block]] = true;
 

@@ -1,4 +1,3 @@
-using JLib;
 using Sce.PlayStation.Core;
 
 namespace Surge
@@ -31,12 +30,12 @@ namespace Surge
 		{
 			container = display_container;
 			field = new FontPlotter();
-			field.align = QuadAlign.LEFT;
-			field.alignV = QuadAlign.TOP;
+			field.align = QuadAlign.Left;
+			field.alignV = QuadAlign.Top;
 			field.font_id = (int)Fonts.FONT_SPECIAL_WHITE;
 			field_back = new QuadSimple();
-			field_back.AlignH = QuadAlign.LEFT;
-			field_back.AlignV = QuadAlign.TOP;
+			field_back.AlignH = QuadAlign.Left;
+			field_back.AlignV = QuadAlign.Top;
 			field_back.SetWidth(Definitions.Width);
 			// The strip is one line of this font tall.
 			field_back.SetHeight(FontManager.Instance.Get_Font_Map(field.font_id).CharPixelHeight);

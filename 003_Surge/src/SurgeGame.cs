@@ -8,17 +8,6 @@ using Sce.PlayStation.Core.Imaging;
 using Sce.PlayStation.Core.Input;
 using Sce.PlayStation.Core.Environment;
 
-using JLib;
-using JLib.Graphics;
-using JLib.Input;
-using JLib.Math;
-using JLib.Managers;
-using JLib.Particles;
-using JLib.Math.Objects;
-using JLib.Utilities;
-using JLib.Graphics.SceneGraph;
-using JLib.Audio;
-using JLib.Support;
 
 namespace Surge {
 	public class SurgeGame {
@@ -270,6 +259,7 @@ namespace Surge {
 			
 			tutorial = new SurgeTutorialManager();
 			tutorial.Init ( tut_container, left_side, right_side, tile_dropper, timer, tile_animator, star_selector, message_emitter );
+			tutorial.complete_handler += Handle_Tutorial_Complete;
 						
 			block_tut = new SurgeBlockTutorialMessage();
 			block_tut.blocks_done_handler += Handle_Block_Tut_Done;
@@ -297,7 +287,6 @@ namespace Surge {
 			tutorial.New_Game();
 			
 			if (GameDefinitions.DO_TUTORIAL) {
-				tutorial.complete_handler += Handle_Tutorial_Complete;
 				scorer.tutorial = true;
 				hud.tutorial = true;
 			}
@@ -602,23 +591,23 @@ namespace Surge {
 			
 			SurgeTile touch = sender as SurgeTile;
 			
-			if ( args.touch_type == TouchEventType.DOWN || args.touch_type == TouchEventType.OVER ) {
+			if ( args.touch_type == TouchEventType.TOUCH_DOWN || args.touch_type == TouchEventType.TOUCH_MOVE_OVER ) {
 				
 				Tile_Selected ( touch, args, true );
 				
 			}
 			else
-			if ( args.touch_type == TouchEventType.UP ) { 
+			if ( args.touch_type == TouchEventType.TOUCH_UP ) { 
 			
 				if ( selected_tiles.Contains ( touch ) ) {
 					
-					if ( args.touch_type == TouchEventType.UP ) Selection_Touch_Up ( args.touch_id );
+					if ( args.touch_type == TouchEventType.TOUCH_UP ) Selection_Touch_Up ( args.touch_id );
 				}
 				
 			}
 
 			else
-			if ( args.touch_type == TouchEventType.OUT ) {
+			if ( args.touch_type == TouchEventType.TOUCH_MOVE_OUT ) {
 			
 				// A selecting finger that leaves an available tile starts a line from it. If the
 				// tile was not selected, the finger becomes a stray so a later line crossing can
@@ -642,7 +631,7 @@ namespace Surge {
 		
 		private void Global_Touch_Handler( object sender, TouchEventArgs args ) {
 			
-			if ( args.touch_type == TouchEventType.DOWN ) {
+			if ( args.touch_type == TouchEventType.TOUCH_DOWN ) {
 				
 				TouchReference touch = TouchManager.Instance.Get_Touch ( args.touch_id );
 				// This touch began away from any tile. It counts as a stray only inside the play
@@ -660,7 +649,7 @@ namespace Surge {
 				
 			}
 			else
-			if ( args.touch_type == TouchEventType.UP ) {
+			if ( args.touch_type == TouchEventType.TOUCH_UP ) {
 				
 				// Every touch release goes through here while tiles are selected. Ids that are not
 				// selection touches only have their draw killed.
@@ -862,7 +851,7 @@ namespace Surge {
 				}
 
 				// The first tile in a chain plays at 0.7 volume and later tiles at full volume.
-				SoundManager.Play_Sound ( id, selected_tiles.Count == 1 ? 0.7f : 1, pitch );
+				SoundManager.Play_Sound ( id, selected_tiles.Count == 1 ? 0.7f : 1, pitch, 0, false );
 				
 			}
 			
@@ -1339,7 +1328,7 @@ namespace Surge {
 					Select_Colour_Tiles ( e.tile.selection_colour_id );
 					Kill_Selection_List ( true, false, false, true );
 					if ( !message_emitter.string_timing_out )
-						message_emitter.Emit_String ( "#EVENT_BOMB#", false );
+						message_emitter.Emit_String ( "#EVENT_BOMB#", false, true );
 					shake_acc = GameDefinitions.BOMB_SCREEN_SHAKE_TIME;
 				}
 			}

@@ -85,7 +85,7 @@ namespace Surge
 			pause_button.container.PositionY = 30;
 			
 			pause_holder = new QuadTexture();
-			pause_holder.AlignV = QuadAlign.TOP;
+			pause_holder.AlignV = QuadAlign.Top;
 			pause_holder.Texture = TextureDefinitions.ID_GAME_PAUSE_HOLDER;
 			pause_holder.PositionX = Definitions.Width * 0.5f;
 			pause_holder.blend_enabled = true;
@@ -158,7 +158,7 @@ namespace Surge
 			// > > > > > > > > > > > > > > > >
 
 			warning_flash = new QuadColour();
-			warning_flash.AlignV = QuadAlign.TOP;
+			warning_flash.AlignV = QuadAlign.Top;
 			warning_flash.PositionX = Definitions.Width * 0.5f;
 			warning_flash.PositionY = 0f;
 			warning_flash.SetWidth(Definitions.Width);
@@ -177,7 +177,7 @@ namespace Surge
 			// > > > > > > > > > > > > > > > >
 			
 			pressure_field_top = new FontPlotter();
-			pressure_field_top.align = QuadAlign.LEFT;
+			pressure_field_top.align = QuadAlign.Left;
 			pressure_field_top.PositionX = Definitions.Width * 0.5f;
 			pressure_field_top.PositionY = Definitions.Height * 0.145f;
 			pressure_field_top.Set_Colour(0xFFFF2213);
@@ -185,7 +185,7 @@ namespace Surge
 			pressure_field_top.Set_String("#PRESSURE_WARNING#");
 			
 			pressure_field_bottom = new FontPlotter();
-			pressure_field_bottom.align = QuadAlign.LEFT;
+			pressure_field_bottom.align = QuadAlign.Left;
 			pressure_field_bottom.PositionX = Definitions.Width * 0.5f;
 			pressure_field_bottom.PositionY = Definitions.Height * 0.86f;
 			pressure_field_bottom.Set_Colour(0xFFFF2213);

@@ -1,7 +1,6 @@
 using System;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Graphics;
-using JLib;
 
 namespace Surge
 {
@@ -33,8 +32,8 @@ namespace Surge
 			
 			// background
 			backing = new QuadTexture();
-			backing.AlignH = QuadAlign.HALIGN_LEFT;
-			backing.AlignV = QuadAlign.VALIGN_TOP;
+			backing.AlignH = QuadAlign.Left;
+			backing.AlignV = QuadAlign.Top;
 			backing.autosize_on_texture_set = false;
 			backing.Texture = TextureDefinitions.ID_SCREEN_POPUP;
 			backing.Visible = false;
@@ -60,16 +59,16 @@ namespace Surge
 			Register_Menu((int)SurgeMenus.MENU_LANGUAGE, new LanguageMenu());
 			Register_Menu((int)SurgeMenus.MENU_GAME_OVER, new GameOverMenu());
 			Register_Menu((int)SurgeMenus.MENU_SCORE_SUBMIT, new ScoreSubmitMenu());
-			Register_Menu((int)SurgeMenus.MENU_PAUSE, new PauseMenu());
+			Register_Menu((int)SurgeMenus.MENU_PAUSED, new PauseMenu());
 			Register_Menu((int)SurgeMenus.MENU_CREDITS, new CreditsMenu());
 			Register_Menu((int)SurgeMenus.MENU_INSTRUCTIONS, new InstructionsMenu());
-			Register_Menu((int)SurgeMenus.MENU_INSTR_OVERVIEW, new InstructionsOverViewMenu());
-			Register_Menu((int)SurgeMenus.MENU_INSTR_CONTROLS, new InstructionsControlsMenu());
-			Register_Menu((int)SurgeMenus.MENU_INSTR_BLOCKS, new InstructionsBlocksMenu());
+			Register_Menu((int)SurgeMenus.MENU_INSTRUCTIONS_OVERVIEW, new InstructionsOverViewMenu());
+			Register_Menu((int)SurgeMenus.MENU_INSTRUCTIONS_CONTROLS, new InstructionsControlsMenu());
+			Register_Menu((int)SurgeMenus.MENU_INSTRUCTIONS_BLOCKS, new InstructionsBlocksMenu());
 			Register_Menu((int)SurgeMenus.MENU_TROPHY, new TrophyMenu());
 			Register_Menu((int)SurgeMenus.MENU_TROPHY_DETAIL, new TrophyDetailMenu());
-			Register_Menu((int)SurgeMenus.MENU_RESTART_CONFIRM, new RestartConfirmMenu());
-			Register_Menu((int)SurgeMenus.MENU_MAIN_MENU_CONFIRM, new MainMenuConfirmMenu());
+			Register_Menu((int)SurgeMenus.MENU_PAUSED_RESTART, new RestartConfirmMenu());
+			Register_Menu((int)SurgeMenus.MENU_PAUSED_MAIN, new MainMenuConfirmMenu());
 		}
 
 		public override void Update()
@@ -204,12 +203,12 @@ namespace Surge
 			title_field = new FontPlotter();
 			title_field.PositionX = Definitions.Width * 0.5f;
 			title_field.PositionY = 8;
-			title_field.align = QuadAlign.HALIGN_CENTER;
-			title_field.font_id = FontIDs.ID_FONT_ARIAL_REGULAR_27;
+			title_field.align = QuadAlign.Centre;
+			title_field.font_id = (int)Fonts.FONT_MENU;
 			title_field.Set_String("Title");
 
 			title_quad = new QuadTexture();
-			title_quad.AlignV = QuadAlign.VALIGN_TOP;
+			title_quad.AlignV = QuadAlign.Top;
 			title_quad.Texture = TextureDefinitions.ID_MENU_TOP;
 			title_quad.PositionX = Definitions.Width * 0.5f;
 
@@ -448,9 +447,9 @@ namespace Surge
 			back.Set_Touch_Expansion(1.1f);
 			
 			field = new FontPlotter();
-			field.align = QuadAlign.HALIGN_CENTER;
-			field.alignV = QuadAlign.VALIGN_CENTER;
-			field.font_id = FontIDs.ID_FONT_ARIAL_BOLD_29;
+			field.align = QuadAlign.Centre;
+			field.alignV = QuadAlign.Centre;
+			field.font_id = (int)Fonts.FONT_MENU_BOLD;
 			field.PositionY = -3;
 			
 			container.Add_Child(back);
@@ -476,7 +475,7 @@ namespace Surge
 
 		public bool bold
 		{
-			set { field.font_id = (value) ? FontIDs.ID_FONT_ARIAL_BOLD_29 : FontIDs.ID_FONT_ARIAL_REGULAR_27; }	
+			set { field.font_id = (value) ? (int)Fonts.FONT_MENU_BOLD : (int)Fonts.FONT_MENU; }	
 		}
 		
 		public int Button_Texture
@@ -511,9 +510,9 @@ namespace Surge
 		/// </summary>
 		protected void Handle_Touch(object sender, TouchEventArgs args)
 		{
-			if (args.touch_type == TouchEventType.FIRST_ENTER)
+			if (args.touch_type == TouchEventType.TOUCH_DOWN)
 				state = 1;
-			else if (args.touch_type == TouchEventType.LEAVE || args.touch_type == TouchEventType.RELEASE_LEAVE)
+			else if (args.touch_type == TouchEventType.TOUCH_MOVE_OUT || args.touch_type == TouchEventType.TOUCH_UP)
 				state = 0;
 			
 			Update_Texture();
@@ -523,7 +522,7 @@ namespace Surge
 			{
 				touch_handler(this, args);
 			}
-			if (tap_handler != null && args.touch_type == TouchEventType.RELEASE_ENTER)
+			if (tap_handler != null && args.touch_type == TouchEventType.TOUCH_TAP)
 			{
 				SoundManager.Play_Sound(SoundDefinitions.ID_SOUND_BUTTON);
 				tap_handler(this, args);
@@ -596,13 +595,13 @@ namespace Surge
 
 			music_label = new FontPlotter();
 			music_label.Set_String("#MUSIC#");
-			music_label.align = QuadAlign.HALIGN_CENTER;
-			music_label.font_id = FontIDs.ID_FONT_ARIAL_REGULAR_25;
+			music_label.align = QuadAlign.Centre;
+			music_label.font_id = (int)Fonts.FONT_MAIN;
 			
 			sound_label = new FontPlotter();
 			sound_label.Set_String("#SOUND#");
-			sound_label.align = QuadAlign.HALIGN_CENTER;
-			sound_label.font_id = FontIDs.ID_FONT_ARIAL_REGULAR_25;
+			sound_label.align = QuadAlign.Centre;
+			sound_label.font_id = (int)Fonts.FONT_MAIN;
 			
 			music_label.PositionX = Definitions.Width * 0.5f;
 			music_container.PositionX = Definitions.Width * 0.5f;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Sce.PlayStation.Core;
 
-using JLib;
 
 namespace Surge
 {
@@ -333,7 +332,7 @@ public class SurgeScorer // class that determines actual surge score
 			// Each tile shows its own points times the vent and tile multipliers, so the figures
 			// can add up to more than sc only when several tiles are shown.
 			tiles[i].emitter.Emit_String(
-				(tiles[i].awarded_points * vent_multiplier).ToString(), false);
+				(tiles[i].awarded_points * vent_multiplier).ToString(), false, true);
 		}
 
 		// Saved before Add_Points so Freeze_Display can count up from the score before this clear.
@@ -459,7 +458,7 @@ public class SurgeScoreDisplay {
 		container = display_container;
 		
 		field = new FontPlotter();
-		field.align = QuadAlign.TOP_RIGHT;
+		field.align = QuadAlign.Right;
 		field.font_id = 1;
 		container.Add_Child(field);
 		

@@ -4,7 +4,6 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Audio;
 using Sce.PlayStation.Core.Imaging;
-using JLib;
 
 namespace Surge {
 	public class SurgeSide {
@@ -225,12 +224,12 @@ namespace Surge {
 
 		public void Flood_Side() {
 			// Positions holds pairs, so only half of STAR_BLOCK_CERTAINS slots are drawn; even
-			// entries take a random column and odd entries a random row.
+			// entries take a random row and odd entries a random column.
 			int num_certains = GameDefinitions.STAR_BLOCK_CERTAINS / 2;
 			int[] positions = new int[GameDefinitions.STAR_BLOCK_CERTAINS];
 			for ( int i=0; i<num_certains; ++i ) {
-				positions[i*2] = JMath.RandomI(columns);
-				positions[i*2+1] = JMath.RandomI(rows);
+				positions[i*2] = JMath.RandomI(rows);
+				positions[i*2+1] = JMath.RandomI(columns);
 			}
 			for ( int i=0; i<rows; ++i ) {
 				for ( int j=0; j<columns; ++j ) {
@@ -240,8 +239,6 @@ namespace Surge {
 						// star tiles.
 						if ( star_block >= 0 && star_block < GameDefinitions.COLOUR_COUNT ) { // star block
 							for ( int a=0; a<num_certains; ++a ) {
-								// The stored pair is compared as (row, column) although it was
-								// filled as (column, row).
 								if ( positions[a*2] == i && positions[a*2+1] == j ) {
 									star = true;
 								}

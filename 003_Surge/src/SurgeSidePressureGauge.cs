@@ -83,7 +83,7 @@ namespace Surge
 			warning_quad = new QuadColour ();
 			warning_quad.Render_Flags = 2;
 			warning_quad.AlignV = QuadAlign.Top;
-			warning_quad.AlignH = QuadAlign.Center;
+			warning_quad.AlignH = QuadAlign.Centre;
 			warning_quad.SetHeight (rect.Y * 4);
 			warning_quad.PositionY = 0;
 

@@ -354,7 +354,7 @@ namespace Surge {
 		
 		public void Hide_Arrow () {
 			if(tut_arrow.display.parent != null)
-			tut_arrow.display.parent.Remove_Child(tut_arrow.display);
+			((DisplayContainer)tut_arrow.display.parent).Remove_Child(tut_arrow.display);
 			
 			arrow_on = false;
 		}
@@ -427,14 +427,14 @@ namespace Surge {
 
 			// Sliding a finger onto the vent counts like a press, so a drag across vents can open
 			// several at once.
-			if(args.touch_type == TouchEventType.Down || args.touch_type == TouchEventType.TrackEnter) {
+			if(args.touch_type == TouchEventType.TOUCH_DOWN || args.touch_type == TouchEventType.TOUCH_MOVE_OVER) {
 				if(_available) {
 					Open(false, false);
 				}
 
 				touched = true;
 			}
-			else if(args.touch_type == TouchEventType.Up || args.touch_type == TouchEventType.TrackLeave) {
+			else if(args.touch_type == TouchEventType.TOUCH_UP || args.touch_type == TouchEventType.TOUCH_MOVE_OUT) {
 				
 				touched = false;
 			}

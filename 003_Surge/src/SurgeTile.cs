@@ -340,7 +340,7 @@ namespace Surge {
             set {
                 _enabled = value;
                 if (display != null) {
-                    display.touch_enabled = value;
+                    quad_touch.touch_enabled = value;
                     Update_Colour();
                 }
             }
@@ -449,7 +449,7 @@ namespace Surge {
             // taking touches.
             Deselection();
             if(display != null)
-                display.touch_enabled = false;
+                quad_touch.touch_enabled = false;
         }
 
         public void Remove() {

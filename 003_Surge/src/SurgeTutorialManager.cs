@@ -1,5 +1,4 @@
 using System;
-using JLib;
 namespace Surge{
 	/// <summary>
 	/// Drives the tutorial as a chain of stages. Round_Over sets up the current stage, and the
@@ -80,8 +79,8 @@ namespace Surge{
 		touch_screen=new QuadSimple();
 		touch_screen.touch_enabled=true;
 		touch_screen.Set_Colour(0x99000000);
-		touch_screen.AlignH=QuadAlign.CENTER;
-		touch_screen.AlignV=QuadAlign.BOTTOM;
+		touch_screen.AlignH=QuadAlign.Centre;
+		touch_screen.AlignV=QuadAlign.Bottom;
 		touch_screen.PositionX=Definitions.Width*0.5f;
 		// Insets the dimming overlay by 55 pixels in width and 15 in height, leaving the screen
 		// edges uncovered.
@@ -304,8 +303,8 @@ namespace Surge{
 		}else if(tut_stage==STAGE_VENT){
 			left.Enable_Vents();
 			right.Enable_Vents();
-			left.Show_Vent_Arrows(container);
-			right.Show_Vent_Arrows(container);
+			left.Show_Vent_Arrows(container,1);
+			right.Show_Vent_Arrows(container,1);
 			vent_stage_ok_message_count=0;
 			vent_stage_report=0;
 			vent_stage_status=0;
@@ -645,7 +644,7 @@ public class SurgeTutorialMessageDisplay{
 		this.container=container;
 		message_field=new FontPlotter();
 		message_field.font_id=8;
-		message_field.align=QuadAlign.CENTER;
+		message_field.align=QuadAlign.Centre;
 		message_field.Set_Multiline(true);
 		// The width is divided by the 0.4 scale, so the scaled text wraps at 75% of the screen
 		// width.
@@ -653,7 +652,7 @@ public class SurgeTutorialMessageDisplay{
 		message_field.PositionX=Definitions.Width*0.5f;
 		message_field.ScaleX=message_field.ScaleY=0.4f;
 	}
-	public bool got_message{get{return message_field!=null||waiting_info!=null;}}
+	public bool got_message{get{return current_info!=null||waiting_info!=null;}}
 	public void Show(){
 		container.Add_Child(message_field);
 	}
@@ -740,8 +739,8 @@ public class SurgeTutorialMessageDisplay{
 		}
 		public SurgeTutorialArrow(){
 			quad=new QuadTexture();
-			quad.AlignV=QuadAlign.TOP;
-			quad.AlignH=QuadAlign.CENTER;
+			quad.AlignV=QuadAlign.Top;
+			quad.AlignH=QuadAlign.Centre;
 			quad.Texture=TextureDefinitions.ID_TUT_ARROW;
 			display=new DisplayContainer();
 			display.Add_Child(quad);

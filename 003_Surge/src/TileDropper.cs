@@ -76,6 +76,11 @@ namespace Surge
 			right.Drop_Columns();
 		}
 
+		public void Drop_Tile(int side, int column, int colour)
+		{
+			Drop_Tile(side, column, colour, TileType.NORMAL);
+		}
+
 		public void Drop_Tile(int side, int column, int colour, TileType type)
 		{
 			if (side == 0)

@@ -3,23 +3,12 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Environment;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Input;
-using Sce.PlayStation.HighLevel.UI;
 
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 
-using JLib;
-using JLib.UI;
 
-using Sce.PlayStation.HighLevel.Model;
 
-using Sce.PlayStation.HighLevel.GameEngine3D;
-using Sce.PlayStation.HighLevel.GameEngine3D.Base;
-using Sce.PlayStation.HighLevel.GameEngine3D.Primitives;
-using Sce.PlayStation.HighLevel.GameEngine3D.Effect;
-using Music = Sce.PlayStation.HighLevel.Model.Music;
-using Sound = Sce.PlayStation.HighLevel.Model.Sound;
-using SoundPlayer = Sce.PlayStation.HighLevel.Model.SoundPlayer;
 
 using Sce.PlayStation.Core.Imaging;
 
@@ -61,7 +50,7 @@ namespace Surge
 			this.title_field.font_id = 4;
 
 			this.message_field = new FontPlotter();
-			this.message_field.align = QuadAlign.CENTER;
+			this.message_field.align = QuadAlign.Centre;
 			this.message_field.Set_Multiline(true);
 			this.message_field.Set_Width(Definitions.Width * 0.47f);
 			this.message_field.PositionX = Definitions.Width * 0.5f;

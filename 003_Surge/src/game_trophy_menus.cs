@@ -4,24 +4,13 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Environment;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Input;
-using Sce.PlayStation.HighLevel.UI;
 
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 
-using JLib;
-using JLib.UI;
 
-using Sce.PlayStation.HighLevel.Model;
 
-using Sce.PlayStation.HighLevel.GameEngine3D;
-using Sce.PlayStation.HighLevel.GameEngine3D.Base;
-using Sce.PlayStation.HighLevel.GameEngine3D.Primitives;
-using Sce.PlayStation.HighLevel.GameEngine3D.Effect;
 
-using Music = Sce.PlayStation.HighLevel.Model.Music;
-using Sound = Sce.PlayStation.HighLevel.Model.Sound;
-using SoundPlayer = Sce.PlayStation.HighLevel.Model.SoundPlayer;
 
 using Sce.PlayStation.Core.Imaging;
 
@@ -79,7 +68,7 @@ namespace Surge
 
 		protected override void Update_Texture()
 		{
-			if (!this._enabled || this.state == ButtonState.RELEASED)
+			if (!this._enabled || this.state == 0)
 			{
 				if (this._awarded)
 					this.back.frame = 2;

@@ -188,12 +188,12 @@ namespace Online
 				}
 
 				current_request = request;
+				m_state = State.ISSUED;
 				IAsyncResult ar = request.BeginGetResponse(new AsyncCallback(transaction_completed), request);
 				// Fires once, after TRANSACTION_TIMEOUT_MS, unless the response handle signals
 				// first.
 				ThreadPool.RegisterWaitForSingleObject(ar.AsyncWaitHandle, request_timeout_callback, request, TRANSACTION_TIMEOUT_MS, true);
 				
-				m_state = State.ISSUED;
 			}
 			catch (Exception e)
 			{
@@ -233,8 +233,8 @@ namespace Online
 				Stream stream = response.GetResponseStream();
 				// The body is read in chunks of up to 1024 bytes into one buffer. Each chunk is
 				// appended before the next read starts.
-				IAsyncResult result = stream.BeginRead(m_readBuffer, 0, MAX_READ_SIZE, new AsyncCallback(read_complete), stream);
 				m_state = State.READING;
+				IAsyncResult result = stream.BeginRead(m_readBuffer, 0, MAX_READ_SIZE, new AsyncCallback(read_complete), stream);
 			}
 			catch (WebException we)
 			{
