@@ -6,16 +6,31 @@ namespace Sce.PlayStation.Core.Audio
 
 	public class Sound
 	{
-		public Sound(byte[] fileImage) { }
+		// A WAV file's length in seconds (data bytes over the byte rate in its header), so a player ends.
+		internal double seconds;
 
-		public SoundPlayer CreatePlayer() { return new SoundPlayer(); }
+		public Sound(byte[] fileImage)
+		{
+			if (fileImage.Length > 44 && fileImage[0] == 'R' && fileImage[8] == 'W')
+				seconds = (fileImage.Length - 44) / (double)System.Math.Max(1, System.BitConverter.ToInt32(fileImage, 28));
+		}
+
+		public SoundPlayer CreatePlayer() { return new SoundPlayer(seconds); }
 	}
 
 	public class SoundPlayer
 	{
-		internal SoundPlayer() { }
+		double seconds;
+		System.Diagnostics.Stopwatch clock = new System.Diagnostics.Stopwatch();
+		SoundStatus status;
 
-		public SoundStatus Status { get; private set; }
+		internal SoundPlayer(double seconds) { this.seconds = seconds; }
+
+		public SoundStatus Status
+		{
+			get { return status == SoundStatus.Playing && !Loop && clock.Elapsed.TotalSeconds >= seconds ? SoundStatus.Stopped : status; }
+			private set { status = value; clock.Restart(); }
+		}
 		public bool Loop { get; set; }
 		public float Volume { get; set; } = 1;
 		public float Pan { get; set; }

@@ -1,0 +1,100 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Sce.PlayStation.Core.Environment;
+using Sce.PlayStation.Core.Graphics;
+using Sce.PlayStation.Core.Input;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Surge.Tests
+{
+	/// <summary>
+	/// The program booted once per test run as the start command boots it: /Application linked to
+	/// 003_Surge, /Documents to a fresh folder, the score server stand-in on a free loopback port,
+	/// then the real Main.Init; frames run as AppMain's loop runs them, driven by input-script lines.
+	/// </summary>
+	public static class Game
+	{
+		public static Main main;
+		public static ScoreServer.Server server;
+		public static string documents;
+		public static string url;
+		static GraphicsContext graphics;
+
+		public static void Boot()
+		{
+			if (main != null) return;
+			string root = AppContext.BaseDirectory;
+			while (!File.Exists(Path.Combine(root, "Surge.sln"))) root = Path.GetDirectoryName(root);
+			documents = Path.Combine(Path.GetTempPath(), "surge-documents-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(documents);
+			Link("/Application", Path.Combine(root, "003_Surge"));
+			Link("/Documents", documents);
+			server = new ScoreServer.Server();
+			int port = Free_Port();
+			server.Start(port);
+			url = "http://127.0.0.1:" + port + "/";
+			System.Environment.SetEnvironmentVariable("SURGE_SCORE_URL", url);
+			InputScript.Push("wait 1");
+			Time.Init();
+			graphics = new GraphicsContext();
+			main = new Main();
+			main.Init(graphics);
+			Frames(30);
+		}
+
+		static void Link(string path, string target)
+		{
+			if (File.Exists(path) || Directory.Exists(path)) File.Delete(path);
+			File.CreateSymbolicLink(path, target);
+		}
+
+		public static int Free_Port()
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
+		}
+
+		/// <summary>
+		/// Runs n passes of AppMain's loop at 60 frames a second.
+		/// </summary>
+		public static void Frames(int n)
+		{
+			for (int i = 0; i < n; i++)
+			{
+				Time.Delta = 1f / 60f;
+				SystemEvents.CheckEvents();
+				main.Update();
+				main.Render();
+			}
+		}
+
+		/// <summary>
+		/// Feeds input-script lines and runs the frames they take, then settle frames more.
+		/// </summary>
+		public static void Script(int settle, params string[] lines)
+		{
+			int frames = 0;
+			foreach (string line in lines)
+			{
+				InputScript.Push(line);
+				frames += line.StartsWith("wait ") ? int.Parse(line.Substring(5)) : 1;
+			}
+			Frames(frames + settle);
+		}
+
+		/// <summary>
+		/// A press and release at pixel (x, y) of the 960x544 screen, then half a second.
+		/// </summary>
+		public static void Tap(int x, int y)
+		{
+			Script(30, "down " + x + " " + y, "up " + x + " " + y);
+		}
+	}
+}
