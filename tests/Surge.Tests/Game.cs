@@ -46,6 +46,15 @@ namespace Surge.Tests
 			Frames(30);
 		}
 
+		/// <summary>
+		/// Signs the online client in at this run's server again (OnlineTests point it at others).
+		/// </summary>
+		public static void Reconnect()
+		{
+			Online.OnlineManager.instance.Connect(url);
+			for (int i = 0; i < 300 && Online.OnlineManager.instance.signing_in; i++) Frames(1);
+		}
+
 		static void Link(string path, string target)
 		{
 			if (File.Exists(path) || Directory.Exists(path)) File.Delete(path);
