@@ -124,7 +124,7 @@ namespace Surge
 		public const float TILE_SELECTION_PAD_OUT = 1.5f;
 		public const float TILE_OVERDRAW_KILL_DELAY = 0.15f;
 		public const float TILE_DROP_TIME = 0.4f;
-		public const float TILE_DROP_MINIMUM = 4f;
+		public const float TILE_DROP_MINIMUM = 8f;
 		public const float TILE_DROP_LEVEL_INCREMENT = 0.5f;
 		public const float TILE_DROP_MAXIMUM = 12f;
 		public const float STAR_BLOCK_CERTAINTY = 0.2f;

@@ -198,7 +198,7 @@ namespace Surge
 			}
 			
 			float release_amount = release * mod;
-			_pressure += add;
+			_pressure = FMath.Min (max_pressure, _pressure + add);
 			// This is the net change this frame, which can be negative. It is taken before
 			// clamping, so it can differ from the change actually applied to the gauge.
 			_current_pressure_rate = add + release_amount;
