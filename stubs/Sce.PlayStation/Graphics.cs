@@ -17,9 +17,6 @@ namespace Sce.PlayStation.Core.Graphics
 
 	public class GraphicsContext
 	{
-		/// <summary>Test hook: SwapBuffers holds the loop to 60 frames a second while this is true.</summary>
-		public static bool pacing = true;
-
 		readonly FrameBuffer screen = new FrameBuffer(960, 544);
 		readonly Stopwatch clock = Stopwatch.StartNew();
 		TimeSpan last_swap;
@@ -33,7 +30,7 @@ namespace Sce.PlayStation.Core.Graphics
 		public void SwapBuffers()
 		{
 			TimeSpan wait = last_swap + TimeSpan.FromSeconds(1.0 / 60) - clock.Elapsed;
-			if (pacing && wait > TimeSpan.Zero)
+			if (wait > TimeSpan.Zero)
 				Thread.Sleep(wait);
 			last_swap = clock.Elapsed;
 		}

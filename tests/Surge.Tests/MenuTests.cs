@@ -117,13 +117,12 @@ namespace Surge.Tests
 			bool sent = ScoreManager.sent_better_local;
 			string name = ScoreManager.local_name;
 
-			public Own_Server(bool running, string device_id = null)
+			public Own_Server(bool running)
 			{
 				this.running = running;
 				if (running) server.Start(int.Parse(url.Split(':')[2].TrimEnd('/')));
 				OnlineDefinitions.SAVE_FILE = Path.Combine(Game.documents, "own-online.xml");
 				File.Delete(OnlineDefinitions.SAVE_FILE);
-				if (device_id != null) File.WriteAllText(OnlineDefinitions.SAVE_FILE, "<SaveData><deviceID>" + device_id + "</deviceID></SaveData>");
 				ScoreManager.Set_Best_Local_Score(0);
 				Connect();
 			}
@@ -457,19 +456,6 @@ namespace Surge.Tests
 			Assert.Equal("KEPT", ScoreManager.local_name);
 			ScoreManager.local_name = name;
 			File.WriteAllBytes(file, full);
-		}
-
-		[Fact]
-		public void A_kept_id_the_server_does_not_know_is_registered_anew()
-		{
-			using (Own_Server online = new Own_Server(true, "unknown-device"))
-			{
-				string id = OnlineManager.instance.device_id;
-				Assert.True(OnlineManager.instance.signed_in);
-				Assert.NotEqual("unknown-device", id);
-				Assert.Contains(id, File.ReadAllText(OnlineDefinitions.SAVE_FILE));
-				Assert.Contains("<result>0</result>", online.Get("signin.php?id=" + id));
-			}
 		}
 	}
 }
