@@ -12,17 +12,14 @@ namespace Surge.Tests
 	public class EngineTests
 	{
 		/// <summary>
-		/// The game's menu layer, found from the quad under a finger on the main menu's Play button;
-		/// the finger slides off before lifting, so no tap is made.
+		/// The game's menu layer, found from what a press on the main menu's Play button hits.
 		/// </summary>
 		static DisplayList Menu_Layer()
 		{
 			Game.Boot();
-			Game.Script(2, "down 480 136");
-			ITouchClient hit = TouchManager.Instance.Get_Touch(0).current_hit;
-			Game.Script(2, "move 480 540", "up 480 540");
+			IDisplay hit = Game.Hit(480, 136);
 			Assert.NotNull(hit);
-			return ((IDisplay)hit).parent.root;
+			return Game.Root(hit).root;
 		}
 
 		/// <summary>

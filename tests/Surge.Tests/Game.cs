@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using Sce.PlayStation.Core.Environment;
@@ -23,6 +25,7 @@ namespace Surge.Tests
 		public static string documents;
 		public static string url;
 		static GraphicsContext graphics;
+		static DisplayContainer menu_root;
 
 		public static void Boot()
 		{
@@ -53,6 +56,55 @@ namespace Surge.Tests
 		{
 			Online.OnlineManager.instance.Connect(url);
 			for (int i = 0; i < 300 && Online.OnlineManager.instance.signing_in; i++) Frames(1);
+		}
+
+		public static string T(string keys) { return LocalisationManager.Translate_String(keys); }
+
+		public static byte[] Save_File() { return File.ReadAllBytes(Path.Combine(documents, "game.dat")); }
+
+		/// <summary>
+		/// What a press at (x, y) hits; the finger slides off before lifting, so nothing is tapped.
+		/// </summary>
+		public static IDisplay Hit(int x, int y)
+		{
+			Script(1, "down " + x + " " + y);
+			IDisplay hit = TouchManager.Instance.Get_Touch(0).current_hit as IDisplay;
+			Script(2, "move 940 540", "up 940 540");
+			return hit;
+		}
+
+		/// <summary>
+		/// The root container of the display list that holds node.
+		/// </summary>
+		public static DisplayContainer Root(IDisplay node)
+		{
+			object at = node;
+			while (!(at is DisplayList)) at = ((IDisplay)at).parent;
+			return ((DisplayList)at).main_container;
+		}
+
+		/// <summary>
+		/// The visible displays of type D at and under node.
+		/// </summary>
+		public static void Collect<D>(IDisplay node, List<D> found) where D : class, IDisplay
+		{
+			if (!node.Visible) return;
+			if (node is D) found.Add((D)node);
+			DisplayContainer container = node as DisplayContainer;
+			for (int i = 0; container != null && i < container.Child_Count; i++) Collect(container.Get_Child(i), found);
+		}
+
+		/// <summary>
+		/// The visible, non-empty texts of the menu screen on top of the stack, in display order;
+		/// the first is its title. The menu layer is found from a press on the main menu.
+		/// </summary>
+		public static List<FontPlotter> Menu_Fields()
+		{
+			if (menu_root == null) menu_root = Root(Hit(880, 20));
+			DisplayContainer screens = (DisplayContainer)menu_root.Get_Child(1);
+			List<FontPlotter> fields = new List<FontPlotter>();
+			if (screens.Child_Count > 0) Collect(screens.Get_Child(screens.Child_Count - 1), fields);
+			return fields.Where(f => f.Get_String() != "").ToList();
 		}
 
 		static void Link(string path, string target)

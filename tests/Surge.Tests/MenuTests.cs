@@ -22,18 +22,10 @@ namespace Surge.Tests
 		const int LEADERBOARDS_Y = 220, TROPHIES_Y = 304, INSTRUCTIONS_Y = 388, OPTIONS_Y = 471;
 		// game.dat: volumes, best score, language at 12, trophies at 16, counters, tutorial at 36, block tutorials, name
 		const int LANGUAGE_AT = 12, TROPHIES_AT = 16, TUTORIAL_AT = 36;
-		static DisplayContainer menu_layer;
 
 		public MenuTests()
 		{
 			Game.Boot();
-			if (menu_layer == null)
-			{
-				// Any press on the main menu hits a part of the menu layer; its root holds the stack.
-				object node = Press(880, 20);
-				while (!(node is DisplayList)) node = ((IDisplay)node).parent;
-				menu_layer = ((DisplayList)node).main_container;
-			}
 			// a test that failed half way leaves its screens: back out of them
 			for (int i = 0; i < 4 && Shown()[0] != T("#MAIN_MENU#"); i++) Back();
 		}
@@ -43,7 +35,7 @@ namespace Surge.Tests
 			Assert.Equal(T("#MAIN_MENU#"), Shown()[0]);
 		}
 
-		static string T(string keys) { return LocalisationManager.Translate_String(keys); }
+		static string T(string keys) { return Game.T(keys); }
 
 		static void Touch(int x, int y) { Game.Script(4, "down " + x + " " + y, "up " + x + " " + y); }
 
@@ -60,26 +52,7 @@ namespace Surge.Tests
 			return hit;
 		}
 
-		/// <summary>
-		/// The visible text fields of the menu screen on top of the stack, in display order.
-		/// </summary>
-		static List<FontPlotter> Fields()
-		{
-			DisplayContainer screens = (DisplayContainer)menu_layer.Get_Child(1);
-			List<FontPlotter> fields = new List<FontPlotter>();
-			Collect(screens.Get_Child(screens.Child_Count - 1), fields);
-			return fields;
-		}
-
-		static void Collect(IDisplay node, List<FontPlotter> fields)
-		{
-			if (!node.Visible) return;
-			if (node is FontPlotter && ((FontPlotter)node).Get_String() != "") fields.Add((FontPlotter)node);
-			DisplayContainer container = node as DisplayContainer;
-			for (int i = 0; container != null && i < container.Child_Count; i++) Collect(container.Get_Child(i), fields);
-		}
-
-		static List<string> Shown() { return Fields().Select(f => f.Get_String()).ToList(); }
+		static List<string> Shown() { return Game.Menu_Fields().Select(f => f.Get_String()).ToList(); }
 
 		static void Until(Func<bool> done)
 		{
@@ -100,7 +73,6 @@ namespace Surge.Tests
 			return text.ToString();
 		}
 
-		static byte[] Save_File() { return File.ReadAllBytes(Path.Combine(Game.documents, "game.dat")); }
 
 		/// <summary>
 		/// The online client signed in at a score server stand-in of its own (running or not),
@@ -214,7 +186,7 @@ namespace Surge.Tests
 			Back();
 			Assert.True(TrophyManager.Got_Trophy(TrophyManager.TROPHY_MANIPULATED));
 			if (!before) Assert.Contains("show popup, POPUP_TROPHY : #TROPHY_SHORT_12#", console);
-			Assert.Equal(1, Save_File()[TROPHIES_AT + TrophyManager.TROPHY_MANIPULATED]);
+			Assert.Equal(1, Game.Save_File()[TROPHIES_AT + TrophyManager.TROPHY_MANIPULATED]);
 			Touch(480, TROPHIES_Y);
 			Assert.Equal(T("#TROPHIES#"), Shown()[0]);
 			// the 12th cell (row 3, column 4) shows the awarded frame and opens the trophy's detail
@@ -235,7 +207,7 @@ namespace Surge.Tests
 			Assert.Equal(0.25f, SoundManager.Music_Volume, 0.01f);
 			Assert.Equal(0.75f, SoundManager.Sound_Volume, 0.01f);
 			Back();
-			byte[] save = Save_File();
+			byte[] save = Game.Save_File();
 			Assert.Equal(SoundManager.Music_Volume, BitConverter.ToSingle(save, 0));
 			Assert.Equal(SoundManager.Sound_Volume, BitConverter.ToSingle(save, 4));
 		}
@@ -255,7 +227,7 @@ namespace Surge.Tests
 				Assert.Equal(was == (i == 1), GameDefinitions.DO_TUTORIAL);
 				// switched off, every block tutorial counts as seen; switched on, none does
 				Assert.All(GameDefinitions.BLOCK_TUTORIALS, seen => Assert.Equal(!GameDefinitions.DO_TUTORIAL, seen));
-				Assert.Equal(GameDefinitions.DO_TUTORIAL ? 1 : 0, Save_File()[TUTORIAL_AT]);
+				Assert.Equal(GameDefinitions.DO_TUTORIAL ? 1 : 0, Game.Save_File()[TUTORIAL_AT]);
 			}
 		}
 
@@ -269,7 +241,7 @@ namespace Surge.Tests
 			Assert.Equal("fr", LocalisationManager.Instance.elected_language);
 			Assert.Equal(French("#LANGUAGE#"), Shown()[0]);
 			Back();
-			Assert.Equal(1, BitConverter.ToInt32(Save_File(), LANGUAGE_AT));
+			Assert.Equal(1, BitConverter.ToInt32(Game.Save_File(), LANGUAGE_AT));
 			Assert.Equal(new[] { "#OPTIONS#", "#MUSIC#", "#SOUND#" }.Select(French), Shown().Take(3));
 			Back();
 			Assert.Equal(new[] { "#MAIN_MENU#", "#PLAY#", "#LEADERBOARDS#", "#TROPHIES#", "#INSTRUCTIONS#", "#OPTIONS#" }.Select(French), Shown());
@@ -278,7 +250,7 @@ namespace Surge.Tests
 			Touch(480, 136);
 			Back();
 			Back();
-			Assert.Equal(0, BitConverter.ToInt32(Save_File(), LANGUAGE_AT));
+			Assert.Equal(0, BitConverter.ToInt32(Game.Save_File(), LANGUAGE_AT));
 			Assert.Equal("en", LocalisationManager.Instance.elected_language);
 		}
 
@@ -290,7 +262,7 @@ namespace Surge.Tests
 			Touch(480, OPTIONS_Y);
 			Touch(696, 381);
 			Game.Frames(60);
-			FontPlotter line = Fields()[1];
+			FontPlotter line = Game.Menu_Fields()[1];
 			float y = line.PositionY;
 			Game.Frames(30);
 			Assert.Equal(y - 50, line.PositionY, 1f);
@@ -429,7 +401,7 @@ namespace Surge.Tests
 			console = Console_Of(() => TrophyManager.Blocks_Destroyed(1));
 			Assert.Contains("show popup, POPUP_TROPHY : #TROPHY_SHORT_6#", console);
 			Assert.Contains("saving status", console);
-			Assert.Equal(1, Save_File()[TROPHIES_AT + TrophyManager.TROPHY_COMMITTED]);
+			Assert.Equal(1, Game.Save_File()[TROPHIES_AT + TrophyManager.TROPHY_COMMITTED]);
 			Assert.DoesNotContain("show popup", Console_Of(() => TrophyManager.Blocks_Destroyed(1)));
 			// the detail of the next counted trophy prints its progress
 			Touch(480, TROPHIES_Y);

@@ -19,7 +19,7 @@ namespace Surge.Tests
 		const int MID_X = 480, MAIN_PLAY_Y = 136, PRE_PLAY_Y = 354, PAUSE_X = 561, PAUSE_Y = 23;
 		const int RESUME_Y = 228, RESTART_Y = 302, MAIN_MENU_Y = 375, YES_Y = 296, NO_Y = 375;
 		const int OVER_OK_Y = 397, SUBMIT_OK_Y = 408, TUT_OK_Y = 435, BACK_X = 120, BACK_Y = 52;
-		static DisplayContainer menu_root, tile_root, hud_root;
+		static DisplayContainer tile_root, hud_root;
 		StringWriter console = new StringWriter();
 		TextWriter was = Console.Out;
 		Level_Tile_Distribution_Table level_0 = GameDefinitions.tile_probabilities[0];
@@ -28,7 +28,6 @@ namespace Surge.Tests
 		{
 			Game.Boot();
 			Console.SetOut(TextWriter.Synchronized(console));
-			if (menu_root == null) menu_root = Root(Press(880, 20));
 			Assert.Equal(T("#MAIN_MENU#"), Title());
 		}
 
@@ -38,7 +37,7 @@ namespace Surge.Tests
 			GameDefinitions.tile_probabilities[0] = level_0;
 		}
 
-		static string T(string keys) { return LocalisationManager.Translate_String(keys); }
+		static string T(string keys) { return Game.T(keys); }
 
 		/// <summary>Screen pixel of a tile cell: side 0 left, 1 right; column 0 is the outer one.</summary>
 		static int X(int side, int column) { return (int)Math.Round(28 + Design_X(side, column) * 903f / 1196f); }
@@ -49,38 +48,7 @@ namespace Surge.Tests
 
 		static void Tap(int x, int y) { Game.Tap(x, y); }
 
-		static IDisplay Press(int x, int y)
-		{
-			Game.Script(1, "down " + x + " " + y);
-			IDisplay hit = TouchManager.Instance.Get_Touch(0).current_hit as IDisplay;
-			// moving off before letting go makes it no tap
-			Game.Script(2, "move 940 540", "up 940 540");
-			return hit;
-		}
-
-		static DisplayContainer Root(IDisplay node)
-		{
-			object at = node;
-			while (!(at is DisplayList)) at = ((IDisplay)at).parent;
-			return ((DisplayList)at).main_container;
-		}
-
-		static void Collect<D>(IDisplay node, List<D> found) where D : class, IDisplay
-		{
-			if (!node.Visible) return;
-			if (node is D) found.Add((D)node);
-			DisplayContainer container = node as DisplayContainer;
-			for (int i = 0; container != null && i < container.Child_Count; i++) Collect(container.Get_Child(i), found);
-		}
-
-		/// <summary>The visible texts of the menu on top of the stack; the first is its title.</summary>
-		static List<FontPlotter> Fields()
-		{
-			DisplayContainer screens = (DisplayContainer)menu_root.Get_Child(1);
-			List<FontPlotter> fields = new List<FontPlotter>();
-			if (screens.Child_Count > 0) Collect(screens.Get_Child(screens.Child_Count - 1), fields);
-			return fields.Where(f => f.Get_String() != "").ToList();
-		}
+		static List<FontPlotter> Fields() { return Game.Menu_Fields(); }
 
 		static string Title() { return Fields().Select(f => f.Get_String()).FirstOrDefault(); }
 
@@ -88,7 +56,7 @@ namespace Surge.Tests
 		static Dictionary<(int, int, int), QuadTexture> Board()
 		{
 			List<QuadTexture> quads = new List<QuadTexture>();
-			Collect(tile_root, quads);
+			Game.Collect(tile_root, quads);
 			Dictionary<(int, int, int), QuadTexture> board = new Dictionary<(int, int, int), QuadTexture>();
 			foreach (QuadTexture q in quads.Where(q => q.Texture == TextureDefinitions.ID_GAME_BLOCKS))
 				for (int s = 0; s < 2; s++)
@@ -108,7 +76,7 @@ namespace Surge.Tests
 		static string Score_Shown()
 		{
 			List<FontPlotter> fields = new List<FontPlotter>();
-			Collect(hud_root, fields);
+			Game.Collect(hud_root, fields);
 			return fields.First(f => f.font_id == 1 && Math.Abs(f.PositionX - Definitions.Width * 0.32f) < 1).Get_String();
 		}
 
@@ -143,8 +111,8 @@ namespace Surge.Tests
 			Assert.Equal(T("#PLAY#"), Title());
 			Tap(MID_X, PRE_PLAY_Y);
 			Game.Frames(90);
-			if (tile_root == null) tile_root = Root(Press(X(0, 2), Y(5)));
-			if (hud_root == null) hud_root = Root(Press(PAUSE_X, PAUSE_Y));
+			if (tile_root == null) tile_root = Game.Root(Game.Hit(X(0, 2), Y(5)));
+			if (hud_root == null) hud_root = Game.Root(Game.Hit(PAUSE_X, PAUSE_Y));
 		}
 
 		void Quit_Game()
@@ -233,18 +201,18 @@ namespace Surge.Tests
 			Until(() => Clear_Until("#TUTORIAL_TEXT_15#"), 90);
 			Until(() => console.ToString().Contains("#TUTORIAL_TEXT_19#"));
 			Assert.False(GameDefinitions.DO_TUTORIAL);
-			Assert.Equal(0, Save_File()[36]);
+			Assert.Equal(0, Game.Save_File()[36]);
 			Until(Block_Tutorial_Shown);
 			Tap(MID_X, TUT_OK_Y);
 			Assert.True(GameDefinitions.BLOCK_TUTORIALS[2]);
-			Assert.Equal(1, Save_File()[37 + 2]);
+			Assert.Equal(1, Game.Save_File()[37 + 2]);
 			Quit_Game();
 		}
 
 		static bool Block_Tutorial_Shown()
 		{
 			List<FontPlotter> fields = new List<FontPlotter>();
-			Collect(hud_root, fields);
+			Game.Collect(hud_root, fields);
 			return fields.Any(f => f.Get_String() == T("#TUTORIAL_BLOCKS_TITLE_2#"));
 		}
 
@@ -311,12 +279,11 @@ namespace Surge.Tests
 			Assert.Matches("<name>Surgeon</name><time>[0-9]+</time><isPlayer>true</isPlayer>", board);
 			Tap(BACK_X, BACK_Y);
 			Assert.Equal(T("#MAIN_MENU#"), Title());
-			byte[] save = Save_File();
+			byte[] save = Game.Save_File();
 			Assert.True(ScoreManager.Get_Best_Local_Score() >= score);
 			Assert.Equal(ScoreManager.Get_Best_Local_Score(), BitConverter.ToInt32(save, 8));
 			Assert.Equal("Surgeon", new BinaryReader(new MemoryStream(save, 45, save.Length - 45)).ReadString());
 		}
 
-		static byte[] Save_File() { return File.ReadAllBytes(Path.Combine(Game.documents, "game.dat")); }
 	}
 }
