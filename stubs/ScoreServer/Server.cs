@@ -84,7 +84,10 @@ namespace ScoreServer
 				case "add_score.php":
 					if (!devices.Contains(id))
 						return Reply(201, "<sid>0</sid>", "Unknown device id");
-					int score = (int)double.Parse(args["time"] ?? "0", NumberStyles.Float, CultureInfo.InvariantCulture);
+					double time;
+					if (!double.TryParse(args["time"] ?? "0", NumberStyles.Float, CultureInfo.InvariantCulture, out time))
+						return Reply(500, "<sid>0</sid>", "Bad score time");
+					int score = (int)time;
 					Entry entry;
 					if (!scores.TryGetValue(id, out entry))
 						scores[id] = entry = new Entry { id = id, score = int.MinValue };

@@ -121,6 +121,30 @@ namespace Surge.Tests
 		}
 
 		[Fact]
+		public void A_fractional_score_time_posts_with_a_dot_under_a_comma_culture()
+		{
+			Connect(url, "");
+			System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try { Assert.True(Run(new PostHighScore("Ann", 1, 2500.5f, "EN")).succeeded); }
+			finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+			Assert.Equal(new[] { "1 Ann 2500 True" }, Run(new GetScores(1, 0, 10)).response.highscores.Select(Row));
+		}
+
+		[Fact]
+		public void An_update_after_a_long_gap_pauses_the_queue()
+		{
+			Connect(url, "");
+			OnlineManager.instance.Update();
+			GetScores trans = new GetScores(1, 0, 10);
+			OnlineManager.instance.Add_Transaction(trans);
+			Thread.Sleep(500);
+			OnlineManager.instance.Update();
+			Assert.False(trans.completed);
+			Pump(() => trans.completed);
+		}
+
+		[Fact]
 		public void A_server_that_is_down_ends_in_an_error()
 		{
 			Connect("http://127.0.0.1:" + Free_Port() + "/surge/", "");

@@ -154,8 +154,9 @@ namespace Online
 		/// </summary>
 		internal void issue()
 		{
-			//Clear the error state for trasnactions which are failing
+			//Clear the error state and any partial reply for trasnactions which are failing
 			m_error = Errors.OK;
+			m_responseString = String.Empty;
 
 			//Check for disable first and return if it is disabled
 			if (!OnlineManager.instance.enabled)
@@ -225,6 +226,7 @@ namespace Online
 				// A status other than 200 is recorded as an HTTP error, which can be retried.
 				if (response.StatusCode != HttpStatusCode.OK)
 				{
+					response.Close();
 					handleError(Errors.HTTP_ERROR, string.Format("Server returned: {0}", response.StatusCode.ToString()));
 					return;
 				}
@@ -440,6 +442,7 @@ namespace Online
 				using (System.Xml.XmlReader xmlStream = System.Xml.XmlReader.Create(new StringReader(responseString)))
 				{
 					response r = (response)ser.Deserialize(xmlStream);
+					m_banned = r.banned != 0;
 					if (r.result != 0)
 					{
 						handleError((Errors)r.result, r.error);

@@ -27,7 +27,7 @@ namespace Online
 		
 		private OnlineActivityManager activity_manager;
 		
-		System.Diagnostics.Stopwatch	m_tickWatch = new System.Diagnostics.Stopwatch();
+		System.Diagnostics.Stopwatch	m_tickWatch = System.Diagnostics.Stopwatch.StartNew();
 		long							m_lastTick;
 		int 							m_sanityTicks = 0;
 		

@@ -54,8 +54,8 @@ namespace Online
 			get
 			{
 				// Only the name is URL-encoded, since it is free text; lang is sent as given. time
-				// is formatted with the current culture.
-				return String.Format( "name={0}&level={1}&time={2}&id={3}&lang={4}", HttpUtility.UrlEncode( m_name ), m_level, m_time, OnlineManager.instance.device_id, m_lang );
+				// is formatted with the invariant culture, so its decimal separator is always a dot.
+				return String.Format( System.Globalization.CultureInfo.InvariantCulture, "name={0}&level={1}&time={2}&id={3}&lang={4}", HttpUtility.UrlEncode( m_name ), m_level, m_time, OnlineManager.instance.device_id, m_lang );
 			}
 		}
 
