@@ -36,13 +36,13 @@ namespace Surge {
 			dash1.font_id = body_field.font_id;
 			dash1.align = QuadAlign.Right;
 			dash1.PositionX = body_field.PositionX;
-			dash1.ScaleX = field2.ScaleY = body_field.ScaleX;
+			dash1.ScaleX = dash1.ScaleY = body_field.ScaleX;
 
 			dash2 = new FontPlotter();
 			dash2.font_id = body_field.font_id;
 			dash2.align = QuadAlign.Right;
 			dash2.PositionX = body_field.PositionX;
-			dash2.ScaleX = field2.ScaleY = body_field.ScaleX;
+			dash2.ScaleX = dash2.ScaleY = body_field.ScaleX;
 
 			container.Add_Child(field2);
 			container.Add_Child(dash1);

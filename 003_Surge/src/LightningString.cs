@@ -151,7 +151,7 @@ namespace Surge
 						if ( p.age > p.life )
 						{
 							// get how many segments are 'spare'
-							p.index -= (int) (p.age / p.life) + 1;
+							p.index -= (int) (p.age / p.life);
 							p.age %= p.life;
 							if ( p.index < 0 )
 							{

@@ -88,11 +88,11 @@ namespace Surge {
 				info.anim_acc_right -= Time.Delta;
 				bool changed = false;
 				if (info.anim_acc_left <= 0f) {
-					info.anim_left = true;
+					info.anim_left = info.anim_change_left = true;
 					changed = true;
 				}
 				if (info.anim_acc_right <= 0f) {
-					info.anim_right = true;
+					info.anim_right = info.anim_change_right = true;
 					changed = true;
 				}
 				if (changed) {

@@ -78,9 +78,10 @@ public class SaveManager
 	
 	public static void Load()
 	{
+		FileStream fileStream = null;
 		try
 		{
-			FileStream fileStream = new FileStream(SAVE_LOCATION+SETTINGS_SAVE,
+			fileStream = new FileStream(SAVE_LOCATION+SETTINGS_SAVE,
 				FileMode.Open);
 			BinaryReader binReader = new BinaryReader( fileStream );
 			
@@ -116,6 +117,7 @@ public class SaveManager
 		}
 		catch (Exception e)
 		{
+			if (fileStream != null) fileStream.Close();
 			Console.WriteLine( e.Message );
 			Console.WriteLine("No save data file or read error. New data file created");
 			// When the file is missing or cannot be read, the current values are written to make a

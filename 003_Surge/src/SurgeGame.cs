@@ -832,7 +832,7 @@ namespace Surge {
 				tile.emitter.Emit_String( selected_tiles.Count.ToString(), false, -1, false, white, null, null, true, uint.MaxValue, -1 );
 				tile.emitter.text_velocity_y = vy;
 				
-				float pitch = JMath.Clamp ( JMath.Map ( (float)selected_tiles.Count, 1, 6, 1, 2 ), 1, 1 );
+				float pitch = JMath.Clamp ( JMath.Map ( (float)selected_tiles.Count, 1, 6, 1, 2 ), 1, 2 );
 				int id = SoundDefinitions.ID_CONNECTION;
 				if ( tile.type == TileType.NORMAL ) {
 					if ( vent_report[tile.colour_id] == 1 ) id = SoundDefinitions.ID_CONNECTION_SUPER;

@@ -48,7 +48,7 @@ namespace Surge
 				if (this.active && !value)
 				{
 					this.time_acc = 0;
-					this.time_dur = GameDefinitions.VENT_PAIR_OPEN_EFFECT_TIME;
+					this.time_dur = GameDefinitions.VENT_PAIR_CLOSE_TIME;
 
 					//  closing
 				}
@@ -56,7 +56,7 @@ namespace Surge
 				{
 					//  starting up
 					this.time_acc = 0;
-					this.time_dur = GameDefinitions.VENT_PAIR_CLOSE_TIME;
+					this.time_dur = GameDefinitions.VENT_PAIR_OPEN_EFFECT_TIME;
 
 					this.disp.Visible = true;
 					this.white_disp.Visible = true;

@@ -146,6 +146,8 @@ public class SurgeScorer // class that determines actual surge score
 				// Past 1 the round panel fades, and the freeze ends at 1.2, giving a short tail
 				// before live updates resume.
 				if (frozen_tick_unit > 1) {
+					display.Set_Score((int)score);
+					if (beaten_score) target.Set_Score((int)score);
 					freeze_display.Fade();
 					if (frozen_tick_unit > 1.2f) {
 						display_frozen = false;

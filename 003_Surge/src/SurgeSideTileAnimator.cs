@@ -80,13 +80,10 @@ namespace Surge
 				anim_data_list [i].delay = delay;
 				anim_data_list [i].tile = tile;
 				
-				// This only starts drop tracking when idle. During an active electric animation,
-				// the new drop relies on Start_Animating having set animating_drops earlier or on
-				// Anim_Count.
-				if (!animating) {
-					animating_drops = true;
-					Start_Animating ();
-				}
+				// Drop tracking starts even during an active electric animation, so the drop event
+				// fires for this drop too.
+				animating_drops = true;
+				if (!animating) Start_Animating ();
 			} else {
 				Console.WriteLine ("anims full");
 			}
@@ -139,10 +136,10 @@ namespace Surge
 			}
 			
 			// Tiles still waiting to die are reported as dead before the list is cleared, so
-			// listeners never lose a death. This happens even when kill_tile is false. The handler
-			// is called without a null check.
+			// listeners never lose a death; tiles not meant to die are not reported. The handler is
+			// called without a null check.
 			for (int i = 0; i < die_data_list.Count; i++) {
-				if (die_data_list [i].tile != null) {
+				if (die_data_list [i].tile != null && die_data_list [i].kill_tile) {
 					tile_death_handler (this, new TileDeathEventArgs (die_data_list [i].tile));
 					die_data_list [i].tile = null;
 				}

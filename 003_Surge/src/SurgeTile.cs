@@ -493,7 +493,7 @@ namespace Surge {
             edge_quad.SetWidth(tile_size);
             // The edge texture frame's width and height are scaled by this ratio so it keeps its
             // proportions while spanning the tile width.
-            float ratio = TextureManager.Instance.Get_Texture_Info(TextureDefinitions.ID_GAME_BLOCKS_EDGES).frame_width / tile_size;
+            float ratio = (float)tile_size / TextureManager.Instance.Get_Texture_Info(TextureDefinitions.ID_GAME_BLOCKS_EDGES).frame_width;
             edge_quad.SetHeight(TextureManager.Instance.Get_Texture_Info(TextureDefinitions.ID_GAME_BLOCKS_EDGES).frame_height * ratio);
             edge_quad.touch_enabled = false;
             // Flag 2 makes the edge ignore the tile's own offset, so positions below are absolute

@@ -429,5 +429,18 @@ namespace Surge.Tests
 			ScoreManager.local_name = name;
 			File.WriteAllBytes(file, full);
 		}
+
+		[Fact]
+		public void A_save_file_with_an_unknown_language_is_closed_and_written_anew()
+		{
+			byte[] bad = Game.Save_File();
+			BitConverter.GetBytes(99).CopyTo(bad, LANGUAGE_AT);
+			File.WriteAllBytes(Path.Combine(Game.documents, "game.dat"), bad);
+			string console = Console_Of(SaveManager.Load);
+			Assert.Contains("New data file created", console);
+			// the file is closed again: no descriptor of this process still points at it
+			Assert.DoesNotContain(Directory.GetFiles("/proc/self/fd"), fd => (new FileInfo(fd).LinkTarget ?? "").EndsWith("/game.dat"));
+			Assert.Equal(LocalisationManager.Instance.elected_language_index, BitConverter.ToInt32(Game.Save_File(), LANGUAGE_AT));
+		}
 	}
 }

@@ -131,6 +131,37 @@ namespace Surge.Tests
 			}
 		}
 
+		[Fact]
+		public void A_Drop_Added_During_An_Electric_Animation_Reports_Its_Landing()
+		{
+			Time.Reset_Game_Timer();
+			SurgeSideTileAnimator animator = new SurgeSideTileAnimator();
+			animator.Init(4, container, buckets);
+			animator.drop_time = 0.05f;
+			int dropped = 0;
+			animator.tiles_dropped_handler += (sender, args) => dropped++;
+			animator.tile_death_handler += (sender, args) => { };
+			SurgeTile tile = Tile(TileType.NORMAL, 0);
+			animator.Add_Tile_Electic(Tile(TileType.NORMAL, 1), true);
+			animator.Add_Tile(tile, 0, 0);
+			for (int i = 0; i < 200 && animator.Is_Animating; i++)
+			{
+				System.Threading.Thread.Sleep(5);
+				animator.Update();
+			}
+			Assert.Equal(1, dropped);
+		}
+
+		[Fact]
+		public void An_Edge_Spans_The_Tile_With_Its_Frame_Proportions()
+		{
+			SurgeTile tile = Tile(TileType.NORMAL, 0);
+			QuadTexture edge = buckets.quad_textures.Get();
+			tile.Set_Edge_Available(SurgeTile.EDGE_TOP, edge);
+			TextureInfo info = TextureManager.Instance.Get_Texture_Info(TextureDefinitions.ID_GAME_BLOCKS_EDGES);
+			Assert.Equal(info.frame_height * SurgeTile.tile_size / (float)info.frame_width, edge.GetVertexPosition(0, 1) - edge.GetVertexPosition(2, 1), 2);
+		}
+
 		static void Run(SurgeTimer timer, int seconds)
 		{
 			Time.game_delta = 1f;
