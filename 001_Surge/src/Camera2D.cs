@@ -59,6 +59,7 @@ namespace Surge
                 Matrix4.Ortho(positionX, positionX + width, positionY, positionY + height, 32768, 0, out projectionMatrix);
                 // The eye sits at (0, height, 0) looking towards +z with -y as up, which flips y
                 // so scene y grows downward from height.
+                viewV0.Y = viewV1.Y = height;
                 Matrix4.LookAt(ref viewV0, ref viewV1, ref viewV2, out viewMatrix);
                 // Projection times view, so GetWVP only has to append the model matrix.
                 Matrix4.Multiply(ref projectionMatrix, ref viewMatrix, out cam_matrix);

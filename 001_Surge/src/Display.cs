@@ -90,7 +90,7 @@ namespace Surge
 			//if the model matrix is out of date, rebuild it first!
 			if ( dirty )
 			{
-				// Depth becomes the Z translation, but a Depth change alone does not set dirty.
+				// Depth becomes the Z translation; a Depth change sets dirty too.
 				Matrix4.Translation	(positionX, positionY, Depth, out transMatrix);
 				// Rotation is kept in degrees; e.g. 90 becomes PI/2 radians.
 				Matrix4.RotationZ	(rotation / 180.0f * (float)Math.PI, out rotMatrix);

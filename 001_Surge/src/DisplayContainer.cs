@@ -39,7 +39,7 @@ namespace Surge
         }
 
         private int _depth;
-        public int Depth { get { return _depth; } set { _depth = value; } }
+        public int Depth { get { return _depth; } set { if (_depth != value) dirty = true; _depth = value; } }
         private bool dirty;
         public bool Dirty 
         { 
@@ -345,9 +345,9 @@ namespace Surge
 
         public Vector2 Get_Touch_Position_Local(Vector2 pixel_position)
         {
-            // Converts pixels to the centred range the inverse matrix expects, flipping y. With
-            // width 960, pixel x 480 maps to 0.
-            Vector4 result = wvp_inv * new Vector2(pixel_position.X/Definitions.Width-0.5f, 0.5f-pixel_position.Y/Definitions.Height).Xy01;
+            // Converts pixels to the -1..1 range the inverse matrix expects, as screen_coords does
+            // for touches, flipping y. With width 960, pixel x 480 maps to 0.
+            Vector4 result = wvp_inv * new Vector2(pixel_position.X/Definitions.Width*2-1, 1-pixel_position.Y/Definitions.Height*2).Xy01;
             return result.Xy;
         }
 
@@ -399,7 +399,7 @@ namespace Surge
 		public Matrix4 CreateModelMatrix(){
 			if(dirty){
                 // Depth, as set by Pre_Render, is used as z, so drawing order also gives depth
-                // order.
+                // order; a new Depth marks the container dirty.
                 Matrix4.Translation(positionX, positionY, Depth, out transMatrix);
                 // Rotation is stored in degrees; 90 becomes about 1.5708 radians.
                 Matrix4.RotationZ(rotation / 180f * 3.1415927f, out rotMatrix);

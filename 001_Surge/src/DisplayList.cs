@@ -118,10 +118,9 @@ namespace Surge
         }
         public Vector2 Get_Touch_Position_Local(Vector2 pixel_position)
         {
-            // Pixels are first divided by the screen size, so the inverse matrix sees the same
-            // 0..1-style scale that TouchReference coordinates use before the screen_coords
-            // mapping.
-            Vector4 v = wvp_inv * new Vector2(pixel_position.X / Definitions.Width, pixel_position.Y / Definitions.Height).Xy01; 
+            // Pixels are mapped to -1..1 with y up, as screen_coords maps touches, since the
+            // inverse matrix expects that space.
+            Vector4 v = wvp_inv * new Vector2(pixel_position.X / Definitions.Width * 2 - 1, 1 - pixel_position.Y / Definitions.Height * 2).Xy01; 
             return v.Xy;
         }
 

@@ -120,6 +120,8 @@ namespace Surge
 				do_mono = false;
 				monospace = 0.0f;
 			}
+			if ( multi_line )
+				Calculate_Multiline_Dims();
 			plot_dirty = true;
 		}
 
@@ -484,7 +486,7 @@ namespace Surge
 										
 					// A word that would overflow starts a new line; a single word wider than the
 					// limit still stays on a line by itself.
-					if ( length + width > multi_line_width )
+					if ( length > 0 && length + width > multi_line_width )
 					{
 						multi_line_widths.Add( length );
 						multi_line_start_indices.Add( start_index );

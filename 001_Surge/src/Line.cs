@@ -71,6 +71,7 @@ namespace Surge
 		protected virtual void Initialise()
 		{
 			positions	= new float[] { 0.0f, 1.0f,  1.0f, 1.0f };
+			colour		= new float[ 4 ];
 			CreateBuffer();
 			PopulateBuffer();
 		}

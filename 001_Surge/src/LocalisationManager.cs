@@ -12,8 +12,8 @@ namespace Surge
     {
         public static LocalisationManager Instance;
         /// <summary>
-        /// The order matters: it defines language indices and the order in which the XML is read
-        /// for each item.
+        /// The order matters: it defines language indices and the order in which the XML's data
+        /// header is read.
         /// </summary>
         public string[] languages = {"en","fr","it","de","es"};
         public string aggregate_additional_chars;					
@@ -89,9 +89,8 @@ namespace Surge
                 {
                     string at = reader.GetAttribute("characters");
                     string mn = reader.GetAttribute("menu_name");
-                    // Only languages whose element has attributes get entries, and
-                    // Aggregate_Additional_Chars indexes every language, so each one needs an
-                    // entry.
+                    // Only languages whose element has attributes get entries;
+                    // Aggregate_Additional_Chars takes a missing one as no characters.
                     additional_chars[languages[i]] = at;
                     menu_names[languages[i]] = mn;
                 }
@@ -108,16 +107,18 @@ namespace Surge
                 // A duplicate item key makes Add throw and stops loading.
                 localisation_table.Add (key, map);
                 
-                // save any value found
-                for(int i=0; i<num_of_languages; i++)
+                // save any value found; the item's own elements are read, in any order, so a missing
+                // language never takes text from the next item
+                reader.MoveToElement ();
+                XmlReader item = reader.ReadSubtree ();
+                while (item.Read ())
                 {
-                    reader.ReadToFollowing(languages[i]);
+                    string language = item.Name;
                     // Each language's first attribute is taken as the text, whatever it is named.
-                    reader.MoveToFirstAttribute ();
-                    if (reader.HasAttributes) 
+                    if (Array.IndexOf (languages, language) >= 0 && item.MoveToFirstAttribute ()) 
                     {
-                        string str = reader.ReadContentAsString ();
-                        map.Add (languages[i], str);
+                        string str = item.ReadContentAsString ();
+                        map[language] = str;
                     }
                 }
             }
@@ -161,7 +162,7 @@ namespace Surge
 
             for(int i=0; i<languages.Length; i++)
             {
-                string add_chars = additional_chars[languages[i]];
+                string add_chars = additional_chars.ContainsKey(languages[i]) ? additional_chars[languages[i]] : null;
                 if(add_chars!=null)
                 {
                     for(int j=0; j<add_chars.Length; j++)

@@ -91,9 +91,10 @@ namespace Surge
 				screen.menu_event_handler -= Handle_Menu_Event;
 				menu_container.Remove_Child(screen.container);
 				if(display_stack.Count > 0) {
-					// Only the new top is made visible again. Deeper menus keep whatever
-					// visibility they had.
+					// The new top is made visible again and the menus under it take its
+					// See_Through, as when it was pushed.
 					display_stack.Peek().container.Visible = true;
+					Set_Under_Top_Visible(display_stack.Peek().See_Through);
 				}
 				New_Menu();
 			}

@@ -154,8 +154,8 @@ namespace Surge
                 // current bottom.
                 case QuadAlign.None:
                     {
-                        SetVertexPosition(0, 1, GetVertexPosition(1,1)+h);
-                        SetVertexPosition(3, 1, GetVertexPosition(2, 1) + h);
+                        SetVertexPosition(0, 1, GetVertexPosition(3, 1) + h);
+                        SetVertexPosition(1, 1, GetVertexPosition(2, 1) + h);
                         break;
                     }
             }
@@ -243,10 +243,10 @@ namespace Surge
             p[3] = positions[3] * touch_expansions[1];
             p[4] = positions[4] * touch_expansions[3];
             p[5] = positions[5];
-            p[6] = p[12] = positions[6] * touch_expansions[0];
+            p[6] = p[12] = positions[6] * touch_expansions[1];
             p[7] = p[13] = positions[7] * touch_expansions[2];
             p[8] = p[14] = positions[8];
-            p[15] = positions[9] * touch_expansions[1];
+            p[15] = positions[9] * touch_expansions[0];
             p[16] = positions[10] * touch_expansions[2];
             p[17] = positions[11];
         }

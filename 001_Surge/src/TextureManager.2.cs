@@ -71,11 +71,11 @@ namespace Surge
 			this.frame_height = frame_height;
 			u_off = (float)frame_width / (float)width;
 			v_off = (float)frame_height / (float)height;
-			sheet_columns = (int)FMath.Floor(1f/u_off);
+			sheet_columns = Math.Max(1,(int)FMath.Floor(1f/u_off));
 			sheet_rows = (int)FMath.Floor(1f/v_off);
 			wrap = TextureWrapMode.ClampToEdge;
 			// A frame_count of 0 or less means every full cell of the grid; Math.Max keeps at
-			// least one frame when a frame is larger than the texture.
+			// least one column and one frame when a frame is larger than the texture.
 			this.frame_count = frame_count > 0? frame_count : Math.Max(1,sheet_columns*sheet_rows);
 			// Tests the argument, not the stored count, so a sheet whose count was derived from
 			// the grid keeps the default type.

@@ -121,9 +121,9 @@ namespace Surge
 
 		public Vector2 Get_Touch_Position_Local( Vector2 pixel_position )
 		{
-			// Pixels are divided by the screen size to give 0..1 coordinates before the inverse
-			// transform; e.g. 480 on a 960-wide screen gives 0.5.
-			Vector4 local_pos = ( wvp_inv * new Vector2( pixel_position.X / Definitions.Width, pixel_position.Y / Definitions.Height ).Xy01 );
+			// Pixels are mapped to -1..1 with y up, as screen_coords maps touches, before the
+			// inverse transform; e.g. 480 on a 960-wide screen gives 0.
+			Vector4 local_pos = ( wvp_inv * new Vector2( pixel_position.X / Definitions.Width * 2 - 1, 1 - pixel_position.Y / Definitions.Height * 2 ).Xy01 );
 			return local_pos.Xy;
 		}
 		
@@ -176,10 +176,11 @@ namespace Surge
 			set { render_flags = value; }
 		}
 
+		private int					depth;
 		public int Depth
 		{
-			get;
-			set;
+			get { return depth; }
+			set { if ( depth != value ) dirty = true; depth = value; }
 		}
 
 		public virtual void Added_To_Root()

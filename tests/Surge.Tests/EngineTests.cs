@@ -7,7 +7,8 @@ namespace Surge.Tests
 {
 	/// <summary>
 	/// Rules of 001_Surge the game rests on: touches reaching quads through the pillarbox, sheet
-	/// frames, bitmap font layouts, localisation and pooled items.
+	/// frames, bitmap font layouts, localisation, pooled items, camera and depth matrices, menu stacking
+	/// and quad shapes.
 	/// </summary>
 	public class EngineTests
 	{
@@ -156,6 +157,152 @@ namespace Surge.Tests
 			Assert.Same(quad, bucket.Get());
 			Assert.Equal(1f, quad.colour[3]);
 			Assert.Equal(0f, quad.PositionX);
+		}
+
+		[Fact]
+		public void Camera_Height_Set_Later_Flips_Y_Like_A_Camera_Made_With_It()
+		{
+			Camera2D made = new Camera2D(960, 544), changed = new Camera2D(960, 100);
+			changed.Height = 544;
+			made.UpdateMatrices();
+			changed.UpdateMatrices();
+			Vector4 top_left = new Vector4(0, 0, 0, 1);
+			Assert.Equal((made.GetWVP(Matrix4.Identity) * top_left).Y, (changed.GetWVP(Matrix4.Identity) * top_left).Y, 4);
+		}
+
+		[Fact]
+		public void A_Child_Inserted_First_Moves_Its_Siblings_Matrices_To_Their_New_Depths()
+		{
+			Game.Boot();
+			DisplayContainer mine = new DisplayContainer(), box = new DisplayContainer();
+			QuadSimple quad = new QuadSimple();
+			mine.transform = Matrix4.Identity;
+			mine.Add_Child(box);
+			mine.Add_Child(quad);
+			Camera2D camera = new Camera2D(960, 544);
+			mine.Pre_Render(camera, true, false);
+			mine.Add_Child_At(new DisplayContainer(), 0);
+			mine.Pre_Render(camera, true, false);
+			Assert.Equal(box.Depth, (box.transform * new Vector4(0, 0, 0, 1)).Z);
+			Assert.Equal(quad.Depth, (quad.transform * new Vector4(0, 0, 0, 1)).Z);
+		}
+
+		[Fact]
+		public void Wrapped_Text_With_A_Word_Wider_Than_The_Box_Takes_One_Line_Per_Line()
+		{
+			Game.Boot();
+			FontPlotter text = new FontPlotter();
+			text.font_id = (int)Fonts.FONT_MAIN;
+			text.Set_Multiline(true);
+			text.Set_Width(10);
+			text.Set_String("WIDE\nWIDE");
+			Assert.Equal(2 * FontManager.Instance.Get_Font_Map(text.font_id).CharPixelHeight, text.Get_Height());
+		}
+
+		[Fact]
+		public void Line_Takes_A_Colour()
+		{
+			Line line = new Line();
+			line.SetColour(0x80FF0000u);
+			Assert.Equal(new[] { 1f, 0f, 0f, 128f / 255f }, line.colour);
+		}
+
+		[Fact]
+		public void Popping_Back_To_A_See_Through_Menu_Shows_The_Menu_Under_It()
+		{
+			Game.Boot();
+			MenuStack stack = new MenuStack();
+			stack.Init(new DisplayList(null));
+			MenuScreen[] menus = { new MenuScreen(), new MenuScreen(), new MenuScreen() };
+			for (int i = 0; i < menus.Length; i++) stack.Register_Menu(i, menus[i]);
+			menus[1].See_Through = true;
+			stack.Push_Menu(0);
+			stack.Push_Menu(1);
+			stack.Push_Menu(2);
+			stack.Pop_Menu();
+			Assert.True(menus[0].container.Visible);
+		}
+
+		[Fact]
+		public void Touch_Expansion_Of_One_Side_Moves_Only_That_Side()
+		{
+			Game.Boot();
+			QuadSimple quad = new QuadSimple();
+			quad.SetWidth(10);
+			quad.Set_Touch_Expansion(0, 2f);
+			float[] p = quad.touch_points;
+			// Vertices 0, 1, 2 then 0, 2, 3: x of the left corners is -10, of the right ones 5.
+			Assert.Equal(new[] { -10f, 5f, 5f, -10f, 5f, -10f }, new[] { p[0], p[3], p[6], p[9], p[12], p[15] });
+		}
+
+		[Fact]
+		public void Height_Without_Vertical_Alignment_Keeps_The_Bottom_Edge()
+		{
+			Game.Boot();
+			QuadSimple quad = new QuadSimple();
+			quad.AlignV = QuadAlign.None;
+			quad.SetHeight(10);
+			Assert.Equal(new[] { 9f, 9f, -1f, -1f }, new[] { quad.GetVertexPosition(0, 1), quad.GetVertexPosition(1, 1), quad.GetVertexPosition(2, 1), quad.GetVertexPosition(3, 1) });
+		}
+
+		[Fact]
+		public void Sheet_With_Frames_Wider_Than_The_Texture_Has_One_Frame()
+		{
+			TextureInfo info = new TextureInfo(64, 64, 128, 64);
+			Assert.Equal(1, info.frame_count);
+			Assert.Equal(0f, info.frames[0].u0);
+		}
+
+		[Fact]
+		public void Pixel_Positions_Map_To_Local_Like_Touches_There()
+		{
+			DisplayList layer = Menu_Layer();
+			DisplayContainer mine = new DisplayContainer();
+			QuadSimple quad = Square(mine, 598, 360, 2000, new List<TouchEventType>());
+			layer.main_container.Add_Child(mine);
+			layer.wvp_inv = layer.main_container.wvp_inv;
+			try
+			{
+				Game.Frames(1);
+				Game.Script(1, "down 40 20");
+				// The touch's pixel on the 1196x720 design screen shown in the viewport.
+				TouchReference at = TouchManager.Instance.Get_Touch(0);
+				foreach (IDisplay display in new IDisplay[] { layer, mine, quad })
+				{
+					Vector2 touch = display.Get_Touch_Position_Local(0), pixel = display.Get_Touch_Position_Local(new Vector2(at.current_screen_x, at.current_screen_y));
+					Assert.Equal(touch.X, pixel.X, 0.5f);
+					Assert.Equal(touch.Y, pixel.Y, 0.5f);
+				}
+			}
+			finally
+			{
+				Game.Script(1, "up 40 20");
+				layer.main_container.Remove_Child(mine);
+			}
+		}
+
+		[Fact]
+		public void Item_Without_A_Language_Takes_No_Text_From_The_Next_Item()
+		{
+			Game.Boot();
+			string file = System.IO.Path.GetTempFileName();
+			System.IO.File.WriteAllText(file, "<localisation><data><en c=\"\"/><fr c=\"\"/><it c=\"\"/><de c=\"\"/><es c=\"\"/></data>"
+				+ "<item key=\"A\"><en t=\"a\"/><fr t=\"a-fr\"/><de t=\"a-de\"/><es t=\"a-es\"/></item>"
+				+ "<item key=\"B\"><en t=\"b\"/><fr t=\"b-fr\"/><it t=\"b-it\"/><de t=\"b-de\"/><es t=\"b-es\"/></item></localisation>");
+			LocalisationManager kept = LocalisationManager.Instance;
+			LocalisationManager.Instance = null;
+			try
+			{
+				LocalisationManager lm = new LocalisationManager(file);
+				Assert.False(lm.Does_Translation_Exist("A", "it"));
+				Assert.Equal("a-de", lm.Get_Translation("A", "de"));
+				Assert.Equal("b-it", lm.Get_Translation("B", "it"));
+				Assert.Equal("b", lm.Get_Translation("B", "en"));
+			}
+			finally
+			{
+				LocalisationManager.Instance = kept;
+			}
 		}
 	}
 }
