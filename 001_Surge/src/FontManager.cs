@@ -148,14 +148,14 @@ namespace Surge
         public Texture2D Create_Texture(string text, int font_id)
         {
             Font font = font_list[font_id];
-            // Texture size is exactly the text width by the font line height, for example 120 by
-            // 24 pixels; an empty string gives a width of zero.
-            int width = font.GetTextWidth (text, 0, text.Length);
+            // Texture size is the text width by the font line height, for example 120 by 24
+            // pixels; an empty string gives a width of one, as an image cannot be zero wide.
+            int width = Math.Max (1, font.GetTextWidth (text, 0, text.Length));
             int height = font.Metrics.Height;
 
             // Transparent background with white text, so colour can be applied when drawing.
             Image image = new Image (ImageMode.Rgba, new ImageSize (width, height), new ImageColor (0, 0, 0, 0));
-            image.DrawText (text, new ImageColor(1, 1, 1, 1), font, new ImagePosition(0, 0));
+            image.DrawText (text, new ImageColor(255, 255, 255, 255), font, new ImagePosition(0, 0));
 
             Texture2D texture = new Texture2D (width, height, false, PixelFormat.Rgba);                
             texture.SetPixels (0, image.ToBuffer ());

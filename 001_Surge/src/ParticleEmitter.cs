@@ -154,9 +154,8 @@ namespace Surge
 					if (string_queue.Count > 0)
 					{
 						StringQueueItem item = string_queue.Dequeue();
-						// The queued pop value is not passed here; queued text always pops.
 						Emit_String(item.message, false, item.sound_id, item.effects, item.colour,
-						            item.message2, item.message3, true, item.colour2, item.font2);
+						            item.message2, item.message3, item.pop, item.colour2, item.font2);
 					}
 				}
 			}

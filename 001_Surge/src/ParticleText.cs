@@ -35,7 +35,7 @@ namespace Surge
 			base.Reset();
 			field.Set_String(string.Empty);
 			field.Reset();
-			field.ScaleX = field.ScaleY = 0.5f;
+			field.ScaleX = field.ScaleY = scale = 0.5f;
 		}
 
 		public float Scale

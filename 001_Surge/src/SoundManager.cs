@@ -254,8 +254,8 @@ namespace Surge
 			}
 			
 			Sound sound = sounds[id].sound;
-			SoundPlayer player = sound.CreatePlayer();
-			PlayingSound ps = new PlayingSound();
+			SoundPlayer player;
+			PlayingSound ps;
 			
 			// With play_over_current the existing instance is stopped and restarted, keeping one
 			// entry in playing_sounds; otherwise a new instance is added alongside.
