@@ -6,7 +6,7 @@ using Xunit;
 namespace Surge.Tests
 {
 	/// <summary>
-	/// Rules of 001_Surge the game rests on: touches reaching quads through the pillarbox, sheet
+	/// Rules of the engine the game rests on: touches reaching quads through the pillarbox, sheet
 	/// frames, bitmap font layouts, localisation, pooled items, camera and depth matrices, menu stacking
 	/// and quad shapes.
 	/// </summary>
