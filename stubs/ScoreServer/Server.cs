@@ -1,4 +1,4 @@
-// Stand-in of the game's score server (the real one can't be had): answers what 002_Online sends,
+// Stand-in of the game's score server (the real one can't be had): answers what src/Online sends,
 // on 127.0.0.1, with the <response> XML its classes deserialise. Scores are kept in memory only.
 using System;
 using System.Collections.Generic;
