@@ -6,7 +6,7 @@ here="$(cd "$(dirname "$0")" && pwd)"
 dotnet build "$here/Surge.sln" --nologo -v q -clp:ErrorsOnly >&2
 documents="${SURGE_DOCUMENTS:-$here/.documents}"
 mkdir -p "$documents"
-ln -sfn "$here/003_Surge" /Application
+ln -sfn "$here" /Application
 ln -sfn "$documents" /Documents
 port=$(python3 -c 'import socket; s = socket.socket(); s.bind(("127.0.0.1", 0)); print(s.getsockname()[1])')
 dotnet "$here/stubs/ScoreServer/bin/Debug/net10.0/ScoreServer.dll" "$port" </dev/null >&2 &

@@ -15,8 +15,8 @@ namespace Surge.Tests
 {
 	/// <summary>
 	/// The program booted once per test run as the start command boots it: /Application linked to
-	/// 003_Surge, /Documents to a fresh folder, the score server stand-in on a free loopback port,
-	/// then the real Main.Init; frames run as AppMain's loop runs them, driven by input-script lines.
+	/// the project folder, /Documents to a fresh folder, the score server stand-in on a free loopback
+	/// port, then the real Main.Init; frames run as AppMain's loop runs them, driven by input-script lines.
 	/// </summary>
 	public static class Game
 	{
@@ -34,7 +34,7 @@ namespace Surge.Tests
 			while (!File.Exists(Path.Combine(root, "Surge.sln"))) root = Path.GetDirectoryName(root);
 			documents = Path.Combine(Path.GetTempPath(), "surge-documents-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(documents);
-			Link("/Application", Path.Combine(root, "003_Surge"));
+			Link("/Application", root);
 			Link("/Documents", documents);
 			server = new ScoreServer.Server();
 			int port = Free_Port();
