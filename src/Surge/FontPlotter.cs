@@ -61,7 +61,7 @@ namespace Surge
 		{
 			// Base Initialise runs last because it calls CreateBuffer and sets dirty after these
 			// fields exist.
-			Shader			= 4;
+			Shader			= ShaderDefinitions.ID_FONT;
 			display_string	= "";
 			align			= QuadAlign.Min;
 			alignV			= QuadAlign.Max;

@@ -206,7 +206,7 @@ namespace Surge
 		{
 			// Fewer than two points is raised to two so the line always has a segment.
 			if ( point_count < 2 ) point_count = 2;
-			Shader				= 3;
+			Shader				= ShaderDefinitions.ID_LINE;
 
 			colour				= new float[ 4 ];
 			on_screen_colour	= new float[ 4 ];

@@ -43,7 +43,7 @@ namespace Surge
 		{
 			particle_list = new ParticleBase[ParticleManager.MAX_PARTICLES];
 
-			Shader = 5;
+			Shader = ShaderDefinitions.ID_POINT;
 
 			// Six floats per particle: three vertices of x and y each.
 			positions = new float[ParticleManager.MAX_PARTICLES * 6];

@@ -35,7 +35,7 @@ namespace Surge
 		public void Init()
 		{
 			// Selects the shader that ParticleTriangleShader serves.
-			Shader = 6;
+			Shader = ShaderDefinitions.ID_TRI;
 
 			tri_pool = new DisplayBucket<TriangleParticle>(MAX_TRIS);
 			active_tris = new List<TriangleParticle>(MAX_TRIS);

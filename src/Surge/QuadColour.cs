@@ -13,7 +13,7 @@ namespace Surge
 
         public QuadColour()
         {
-            Shader = 9;
+            Shader = ShaderDefinitions.ID_COLOUR;
         }
 
         protected override void Initialise()

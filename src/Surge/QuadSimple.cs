@@ -13,7 +13,7 @@ namespace Surge
 
         public QuadSimple()
         {
-            Shader = 0;
+            Shader = ShaderDefinitions.ID_SIMPLE;
         }
 
         protected override void Initialise()

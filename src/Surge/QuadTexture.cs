@@ -37,7 +37,7 @@ namespace Surge
 
         protected override void Initialise()
         {
-            Shader = 2;
+            Shader = ShaderDefinitions.ID_TEXTURE;
 
             coordinates = new float[]
             {

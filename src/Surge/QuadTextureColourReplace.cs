@@ -8,7 +8,7 @@ namespace Surge
 		public QuadTextureColourReplace()
 		{
 			// Selects the shader that ColourReplaceShader serves.
-			Shader = 8;
+			Shader = ShaderDefinitions.ID_REPLACE;
 		}
 	}
 }

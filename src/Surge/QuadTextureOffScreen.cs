@@ -7,7 +7,7 @@ namespace Surge
 {
 	/// <summary>
 	/// A textured quad with a third vertex stream of mask coordinates, drawn by the shader
-	/// registered as 7.
+	/// registered as ID_OFF.
 	/// </summary>
 	public class QuadTextureOffScreen : QuadTexture
 	{
@@ -18,7 +18,7 @@ namespace Surge
 		public float a_mult = 0.1f;
 		
 		public QuadTextureOffScreen(){
-			Shader = 7;
+			Shader = ShaderDefinitions.ID_OFF;
 		}
 		
 		/// <summary>
