@@ -32,8 +32,8 @@ namespace Surge
 
             Instance = this;
             display = display_manager;
-            removal_stack = new Stack<int>(6);
-            touchDict = new Dictionary<int, TouchReference>(6);
+            removal_stack = new Stack<int>(Definitions.MAX_TOUCHES);
+            touchDict = new Dictionary<int, TouchReference>(Definitions.MAX_TOUCHES);
         }
 
         public void Update()
