@@ -132,7 +132,7 @@ namespace Surge
 			                      Sce.PlayStation.Core.Graphics.BlendFuncFactor.OneMinusSrcAlpha);
 
 			// Both branches turn depth testing off.
-			if((flags & 2) != 0)
+			if((flags & RenderControl.RENDER_FLAG_OFF_SCREEN) != 0)
 				graphics.Enable(EnableMode.DepthTest, false);
 			else
 				graphics.Enable(EnableMode.DepthTest, false);

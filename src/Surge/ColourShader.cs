@@ -38,7 +38,7 @@ namespace Surge
 			
 
 			// Flag 2 turns depth testing off for the pass.
-			if((flags & 2) != 0)
+			if((flags & RenderControl.RENDER_FLAG_OFF_SCREEN) != 0)
 				graphics.Enable(EnableMode.DepthTest, false);
 			else
 				graphics.Enable(EnableMode.DepthTest);

@@ -274,36 +274,36 @@ namespace Surge
 
         public void Render(GraphicsContext graphics, Camera2D camera, uint flags)
         {			
-            Time.Update_Perf_Tick(32);
+            Time.Update_Perf_Tick(Definitions.PERF_FLAG_RENDER_DETAIL);
 			// Pass order is draw order: off-screen targets first, then simple, line, replace,
 			// colour, texture, point, tri, with fonts last so text sits on top of everything else
 			// in the layer.
 			render_lists [ShaderDefinitions.ID_OFF].Render (graphics, camera, flags);
-			Time.Poll_Perf_Timer ("    shader: off screen", 32);
+			Time.Poll_Perf_Timer ("    shader: off screen", Definitions.PERF_FLAG_RENDER_DETAIL);
 			
 			render_lists [ShaderDefinitions.ID_SIMPLE].Render (graphics, camera, flags);
-			Time.Poll_Perf_Timer ("    shader: simple", 32);
+			Time.Poll_Perf_Timer ("    shader: simple", Definitions.PERF_FLAG_RENDER_DETAIL);
 			
 			render_lists [ShaderDefinitions.ID_LINE].Render (graphics, camera, flags);
-			Time.Poll_Perf_Timer ("    shader: line", 32);
+			Time.Poll_Perf_Timer ("    shader: line", Definitions.PERF_FLAG_RENDER_DETAIL);
 			
 			render_lists [ShaderDefinitions.ID_REPLACE].Render (graphics, camera, flags);
-			Time.Poll_Perf_Timer ("    shader: replace", 32);
+			Time.Poll_Perf_Timer ("    shader: replace", Definitions.PERF_FLAG_RENDER_DETAIL);
 			
 			render_lists [ShaderDefinitions.ID_COLOUR].Render (graphics, camera, flags);
-			Time.Poll_Perf_Timer ("    shader: colour", 32);
+			Time.Poll_Perf_Timer ("    shader: colour", Definitions.PERF_FLAG_RENDER_DETAIL);
 			
 			render_lists [ShaderDefinitions.ID_TEXTURE].Render (graphics, camera, flags);
-			Time.Poll_Perf_Timer ("    shader: texture", 32);
+			Time.Poll_Perf_Timer ("    shader: texture", Definitions.PERF_FLAG_RENDER_DETAIL);
 			
 			render_lists [ShaderDefinitions.ID_POINT].Render (graphics, camera, flags);
-			Time.Poll_Perf_Timer ("    shader: point", 32);
+			Time.Poll_Perf_Timer ("    shader: point", Definitions.PERF_FLAG_RENDER_DETAIL);
 			
 			render_lists [ShaderDefinitions.ID_TRI].Render (graphics, camera, flags);
-			Time.Poll_Perf_Timer ("    shader: tri", 32);
+			Time.Poll_Perf_Timer ("    shader: tri", Definitions.PERF_FLAG_RENDER_DETAIL);
 			
 			render_lists [ShaderDefinitions.ID_FONT].Render (graphics, camera, flags);
-			Time.Poll_Perf_Timer ("    shader: font", 32);
+			Time.Poll_Perf_Timer ("    shader: font", Definitions.PERF_FLAG_RENDER_DETAIL);
 			
         }
 

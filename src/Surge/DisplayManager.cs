@@ -133,14 +133,14 @@ namespace Surge
             int next_depth = 0;
 
             // The 1u mask selects on-screen timing output and 4u the off-screen timing.
-            Time.Update_Perf_Tick(1u);
+            Time.Update_Perf_Tick(Definitions.PERF_FLAG_RENDER);
 
 
             // Every camera is updated first so each list's pre-render sees current matrices.
             for (int i = 0; i < list_count; i++)
                 display_lists[i].Camera.UpdateMatrices();
 
-            Time.Poll_Perf_Timer("matrices", 1u);
+            Time.Poll_Perf_Timer("matrices", Definitions.PERF_FLAG_RENDER);
 
             for (int i = 0; i < list_count; i++)
             {
@@ -150,14 +150,14 @@ namespace Surge
                 next_depth += display_lists[i].Pre_Render(display_lists[i].Camera, true, true) + 1;
             }
 
-            Time.Poll_Perf_Timer("pre render", 1u);
+            Time.Poll_Perf_Timer("pre render", Definitions.PERF_FLAG_RENDER);
 
             // Off-screen work runs before the screen clear and rebinds the screen target
             // afterwards, since it changes the bound frame buffer and viewport.
             if (do_off_screen)
             {
                 Off_Screen_Render(graphics);
-                Time.Poll_Perf_Timer("off screen", 1u);
+                Time.Poll_Perf_Timer("off screen", Definitions.PERF_FLAG_RENDER);
                 graphics.SetFrameBuffer(graphics.Screen);
             }
 
@@ -168,7 +168,7 @@ namespace Surge
 
             graphics.Clear();
 
-            Time.Poll_Perf_Timer("render prep and clear", 1u);
+            Time.Poll_Perf_Timer("render prep and clear", Definitions.PERF_FLAG_RENDER);
 
             long timer = Time.Get_Ticks();
             RenderControl.call_count = 0;
@@ -179,15 +179,15 @@ namespace Surge
                     long timer2 = Time.Get_Ticks();
                     // Pass 1u draws to the screen; the off-screen path uses 2u, letting lists
                     // choose what to draw in each pass.
-                    display_lists[i].Render(graphics, 1u);
-                    if ((Time.perf_mask & 1u) != 0)
+                    display_lists[i].Render(graphics, RenderControl.RENDER_FLAG_SCREEN);
+                    if ((Time.perf_mask & Definitions.PERF_FLAG_RENDER) != 0)
                         System.Console.Write("\tlist{0}, {1} \n", i, Time.Get_Ticks() - timer2);
                 }
-            if ((Time.perf_mask & 1u) != 0)
+            if ((Time.perf_mask & Definitions.PERF_FLAG_RENDER) != 0)
                 System.Console.Write(" render, {0} \n", Time.Get_Ticks() - timer);
-            Time.Update_Perf_Tick(1u);
+            Time.Update_Perf_Tick(Definitions.PERF_FLAG_RENDER);
             graphics.SwapBuffers();
-            Time.Poll_Perf_Timer("swap", 1u);
+            Time.Poll_Perf_Timer("swap", Definitions.PERF_FLAG_RENDER);
         }
 
         /// <summary>
@@ -196,40 +196,40 @@ namespace Surge
         /// </summary>
         protected virtual void Off_Screen_Render(GraphicsContext graphics)
         {
-            Time.Update_Perf_Tick(4u);
+            Time.Update_Perf_Tick(Definitions.PERF_FLAG_OFF_RENDER);
             // All three buffers share one size, so the viewport of buffer 1 suits each of them.
             graphics.SetViewport(0, 0, frame_buffer1.Width, frame_buffer1.Height);
             graphics.SetClearColor(0.0f, 0.0f, 0.0f, 0f);
 
-            Time.Poll_Perf_Timer("off screen setup", 4u);
+            Time.Poll_Perf_Timer("off screen setup", Definitions.PERF_FLAG_OFF_RENDER);
 
             graphics.SetFrameBuffer(frame_buffer2);
 
-            Time.Poll_Perf_Timer("off screen clear for transfer", 4u);
+            Time.Poll_Perf_Timer("off screen clear for transfer", Definitions.PERF_FLAG_OFF_RENDER);
 
            ShaderManager.Instance.blur_shader.texture_id = off_tex_id_1;
-           ShaderManager.Instance.blur_shader.Render_Clear(graphics,null,null,2u);
+           ShaderManager.Instance.blur_shader.Render_Clear(graphics,null,null,RenderControl.RENDER_FLAG_OFF_SCREEN);
 
 
-            Time.Poll_Perf_Timer("off screen transfer", 4u);
+            Time.Poll_Perf_Timer("off screen transfer", Definitions.PERF_FLAG_OFF_RENDER);
 
             for (int i = 0; i < list_count; i++)
                 if (display_lists[i].Visible)
-                    display_lists[i].Render(graphics, 2u);
+                    display_lists[i].Render(graphics, RenderControl.RENDER_FLAG_OFF_SCREEN);
 
-            Time.Poll_Perf_Timer("off screen render", 4u);
+            Time.Poll_Perf_Timer("off screen render", Definitions.PERF_FLAG_OFF_RENDER);
 
             graphics.SetFrameBuffer(frame_buffer3);
 
             ShaderManager.Instance.blur_shader.texture_id = off_tex_id_2;
-            ShaderManager.Instance.blur_shader.Render_H(graphics,null,null,2u);
+            ShaderManager.Instance.blur_shader.Render_H(graphics,null,null,RenderControl.RENDER_FLAG_OFF_SCREEN);
 
             graphics.SetFrameBuffer(frame_buffer1);
 
             ShaderManager.Instance.blur_shader.texture_id = off_tex_id_3;
-            ShaderManager.Instance.blur_shader.Render_V(graphics,null, null, 2u);
+            ShaderManager.Instance.blur_shader.Render_V(graphics,null, null, RenderControl.RENDER_FLAG_OFF_SCREEN);
 
-            Time.Poll_Perf_Timer("off screen blur", 4u);
+            Time.Poll_Perf_Timer("off screen blur", Definitions.PERF_FLAG_OFF_RENDER);
 
         }
 

@@ -215,7 +215,7 @@ namespace Surge
 			points					= new List<float>( num_points * 2 );
 
 			// Adds render flag bit 2 while keeping the default bit 1.
-			Render_Flags |= 2;
+			Render_Flags |= RenderControl.RENDER_FLAG_OFF_SCREEN;
 			Resize( point_count, -1 );
 		}
 

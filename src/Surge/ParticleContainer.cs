@@ -50,7 +50,7 @@ namespace Surge
 			sizes = new float[ParticleManager.MAX_PARTICLES * 3];
 
 			// Flag 2 is the same bit PopulateBuffer checks to pick the off-screen buffer.
-			Render_Flags |= 2u;
+			Render_Flags |= RenderControl.RENDER_FLAG_OFF_SCREEN;
 		}
 
 		public override bool Can_Render()
@@ -194,7 +194,7 @@ namespace Surge
 			buffer_particles = false;
 
 			// Mask with 2 leaves 0 or 2, so this is true only when bit 2 is set.
-			if ((render_flags & 2u) > 1)
+			if ((render_flags & RenderControl.RENDER_FLAG_OFF_SCREEN) > 1)
 			{
 				off_screen_buffer.SetVertices(0, positions, 0, 0, particle_num * 3);
 				off_screen_buffer.SetVertices(1, colours, 0, 0, particle_num * 3);

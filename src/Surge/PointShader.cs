@@ -52,7 +52,7 @@ namespace Surge
 					pc.PopulateBuffer(flags);
 					// Flag bit 1 selects the on-screen vertex buffer; any other pass draws from
 					// the off-screen buffer.
-					if((flags & 1) != 0)
+					if((flags & RenderControl.RENDER_FLAG_SCREEN) != 0)
 						graphics.SetVertexBuffer( 0, pc.Vertices);
 					else
 						graphics.SetVertexBuffer(0, pc.off_screen_buffer);

@@ -45,7 +45,7 @@ namespace Surge
 		
 		private bool				_do_render;
 		private	bool				_visible = true;
-		       uint				render_flags = 1;
+		       uint				render_flags = RenderControl.RENDER_FLAG_SCREEN;
 
 		protected bool				dirty;
 
