@@ -132,7 +132,7 @@ namespace Surge
             root_container = new DisplayContainer();
             // Setting the parent to this list is what lets the tree find its root and register
             // shader clients here.
-            root_container.parent = (IDisplayContainer)this;
+            root_container.parent = this;
             identitity = Matrix4.Identity;
             visible = true;
             render_control = new RenderControl();

@@ -93,7 +93,7 @@ namespace Surge
 					// tex_id starts at -1, so the first plotter always binds its font texture.
 					if (font_plotter.font_id != tex_id) // Only need to bind texture if it has changed
 					{
-						graphics.SetTexture(0, (Sce.PlayStation.Core.Graphics.Texture)FontManager.Instance.Get_Font_Map(font_plotter.font_id).Texture);
+						graphics.SetTexture(0, FontManager.Instance.Get_Font_Map(font_plotter.font_id).Texture);
 						tex_id = font_plotter.font_id;
 					}
 

@@ -60,7 +60,7 @@ namespace Surge
 			{
 				CharData data = CharSet[chars[i]];
 				Vector2 p = places[i];
-				data.UV = new Bounds2(new Vector2((float)p.X / map_size, (float)p.Y / map_height),
+				data.UV = new Bounds2(new Vector2(p.X / map_size, p.Y / map_height),
 					new Vector2((p.X + data.PixelSize.X) / map_size, (p.Y + data.PixelSize.Y) / map_height));
 				image.DrawText(chars[i].ToString(), new ImageColor(255, 255, 255, 255), font, new ImagePosition((int)p.X, (int)p.Y));
 			}

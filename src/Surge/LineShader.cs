@@ -56,7 +56,7 @@ namespace Surge
                 else if (client.Can_Render()) // Check if it has a shape inside
                 {
 
-                    Matrix4 wvp = (client as IWVPProvider).wvp;
+                    Matrix4 wvp = client.wvp;
                     LineString line_string = (LineString)enumerator.Current;
 
                     Set_WVP(ref wvp);
@@ -68,9 +68,9 @@ namespace Surge
                         graphics.SetLineWidth(line_string.screen_width);
 
 
-					(client as IVertexDisplay).PopulateBuffer();
+					client.PopulateBuffer();
 
-                    graphics.SetVertexBuffer(0, (client as IVertexDisplay).Vertices);
+                    graphics.SetVertexBuffer(0, client.Vertices);
 
                     if ((flags & RenderControl.RENDER_FLAG_OFF_SCREEN) != 0)
                         program.SetUniformValue(1, line_string.colour);

@@ -84,10 +84,10 @@ namespace Surge
 		public void Set_Colour(uint argb)
 		{
 			// Input is 0xAARRGGBB; 0x80FF0000 gives red 1, green 0, blue 0, alpha about 0.5.
-			colour[0] = (float)((argb >> 16) & 0xff) / 255.0f;
-			colour[1] = (float)((argb >> 8) & 0xff) / 255.0f;
-			colour[2] = (float)((argb >> 0) & 0xff) / 255.0f;
-			colour[3] = (float)((argb >> 24) & 0xff) / 255.0f;
+			colour[0] = ((argb >> 16) & 0xff) / 255.0f;
+			colour[1] = ((argb >> 8) & 0xff) / 255.0f;
+			colour[2] = ((argb >> 0) & 0xff) / 255.0f;
+			colour[3] = ((argb >> 24) & 0xff) / 255.0f;
 		}
 
 		public void Set_Colour(Vector4 argb)

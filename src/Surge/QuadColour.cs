@@ -34,10 +34,10 @@ namespace Surge
         /// </summary>
         public void SetVertexColour(int index, uint argb)
         {
-            colours[index * 4 + 0] = (float)((argb >> 16) & 0xFF) / 255.0f;
-            colours[index * 4 + 1] = (float)((argb >> 8) & 0xFF) / 255.0f;
-            colours[index * 4 + 2] = (float)((argb >> 0) & 0xFF) / 255.0f;
-            colours[index * 4 + 3] = (float)((argb >> 24) & 0xFF) / 255.0f;
+            colours[index * 4 + 0] = ((argb >> 16) & 0xFF) / 255.0f;
+            colours[index * 4 + 1] = ((argb >> 8) & 0xFF) / 255.0f;
+            colours[index * 4 + 2] = ((argb >> 0) & 0xFF) / 255.0f;
+            colours[index * 4 + 3] = ((argb >> 24) & 0xFF) / 255.0f;
         }
         public void SetVertexColour(int index, Vector4 argb)
         {

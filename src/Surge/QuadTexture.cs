@@ -265,10 +265,10 @@ namespace Surge
 
         public void Set_Colour(uint argb)
         {
-            colour[0] = (float)((argb >> 16) & 0xFF) / 255.0f;
-            colour[1] = (float)((argb >> 8) & 0xFF) / 255.0f;
-            colour[2] = (float)((argb >> 0) & 0xFF) / 255.0f;
-            colour[3] = (float)((argb >> 24) & 0xFF) / 255.0f;
+            colour[0] = ((argb >> 16) & 0xFF) / 255.0f;
+            colour[1] = ((argb >> 8) & 0xFF) / 255.0f;
+            colour[2] = ((argb >> 0) & 0xFF) / 255.0f;
+            colour[3] = ((argb >> 24) & 0xFF) / 255.0f;
         }
 
         public void Set_Colour(Vector4 argb)

@@ -31,7 +31,7 @@ namespace Surge
 			get { return _current_frame; }
 			set { 
 					_current_frame = value;
-					frame_pos = (float)_current_frame;
+					frame_pos = _current_frame;
 				}
 		}
 

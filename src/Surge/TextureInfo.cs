@@ -69,8 +69,8 @@ namespace Surge
 			this.height = height;
 			this.frame_width = frame_width;
 			this.frame_height = frame_height;
-			u_off = (float)frame_width / (float)width;
-			v_off = (float)frame_height / (float)height;
+			u_off = (float)frame_width / width;
+			v_off = (float)frame_height / height;
 			sheet_columns = Math.Max(1,(int)FMath.Floor(1f/u_off));
 			sheet_rows = (int)FMath.Floor(1f/v_off);
 			wrap = TextureWrapMode.ClampToEdge;

@@ -180,7 +180,7 @@ namespace Surge
 						}
 
                         #region Set New Texture
-                        graphics.SetTexture(0, (Sce.PlayStation.Core.Graphics.Texture)TextureManager.Instance.Get_Texture(qt.Texture));
+                        graphics.SetTexture(0, TextureManager.Instance.Get_Texture(qt.Texture));
                         tex_id = qt.Texture;
                         #endregion
 

@@ -357,10 +357,10 @@ namespace Surge
         {
             float width = Definitions.Actual_Width;
             float height = Definitions.Actual_Height;
-            float v_x = ((float)Definitions.Viewport_X / width);
-            float v_y = ((float)Definitions.Viewport_Y / height);
-            float v_w = (float)Definitions.Viewport_Width / width;
-            float v_h = (float)Definitions.Viewport_Height / height;
+            float v_x = (Definitions.Viewport_X / width);
+            float v_y = (Definitions.Viewport_Y / height);
+            float v_w = Definitions.Viewport_Width / width;
+            float v_h = Definitions.Viewport_Height / height;
             // Shifts to 0..1, remaps relative to the viewport, then shifts back so later code sees
             // -0.5..0.5 across the viewport instead of the whole screen.
             t.X = t.X + 0.5f;
