@@ -116,7 +116,7 @@ namespace Surge
             {
                 child.parent = this;
                 display_list.Add(child);
-                bool added = Child_Added(child);
+                Child_Added(child);
                 // Children of a container added while detached get their Added_To_Root call later,
                 // when the container itself joins a rooted tree.
                 if (root != null) child.Added_To_Root();
@@ -136,7 +136,7 @@ namespace Surge
             {
                 child.parent = this;
                 display_list.Insert(index, child);
-                bool added = Child_Added(child);
+                Child_Added(child);
                 if (root != null) child.Added_To_Root();
                 return child;
             }

@@ -159,8 +159,7 @@ namespace Surge
             do_matrices = root_container.Dirty;
             if (root_container.Dirty)
             {
-                Matrix4 child_matrix = root_container.CreateModelMatrix();
-                root_container.transform = child_matrix;
+                root_container.transform = root_container.CreateModelMatrix();
             }
             // The WVP and its inverse are recomputed every frame even when not dirty, so camera
             // moves take effect without marking the tree dirty.

@@ -103,8 +103,7 @@ namespace Surge
 			// already exceeds after_time.
 			sounds_last_played.Add(0);
 			
-			int i = sounds.IndexOf(add);
-			return i;
+			return sounds.IndexOf(add);
 		}
 		
 		/// <summary>

@@ -346,10 +346,8 @@ namespace Surge
         {
             // Touch values run from -0.5 to 0.5, so adding 0.5 gives 0..1; for example X 0.0 on a
             // width of 960 gives pixel 480.
-            float v_x = (touch_data.X+0.5f) * (Definitions.Width);
-            float v_y = (touch_data.Y+0.5f) * (Definitions.Height);
-            px = (v_x);
-            py = (v_y);
+            px = (touch_data.X+0.5f) * (Definitions.Width);
+            py = (touch_data.Y+0.5f) * (Definitions.Height);
         }
 
         // Modified touch to viewport coords
