@@ -239,7 +239,7 @@ namespace Surge
 					if ( align == QuadAlign.Centre )
 						cursorX = -multi_line_widths[ 0 ] * 0.5f;
 					else if ( align == QuadAlign.Max )
-						cursorX = cursorX = multi_line_width - multi_line_widths[ 0 ];
+						cursorX = multi_line_width - multi_line_widths[ 0 ];
 				}
 				
 				JFontMap fMap = FontManager.Instance.Get_Font_Map( font_id );
@@ -278,7 +278,7 @@ namespace Surge
 						}
 						else if ( align == QuadAlign.Max )
 						{
-							cursorX = cursorX = multi_line_width - multi_line_widths[ current_line ];
+							cursorX = multi_line_width - multi_line_widths[ current_line ];
 						}
 					}
 					Char character  = display_string[ i ];

@@ -222,9 +222,8 @@ namespace Surge
         public override void Reset()
         {
             base.Reset();
-            // Zero is the first QuadAlign member, not necessarily Centre, which the parameterless
-            // constructor uses.
-            AlignH = AlignV = 0;
+            // Back to Centre, as the parameterless constructor sets.
+            AlignH = AlignV = QuadAlign.Centre;
         }
 
 
