@@ -197,19 +197,19 @@ namespace Surge
 			burst_intensity = 40f;
 		}
 
-		public void Emit_String(string val, bool queue, bool pop)
+		public void Emit_String(string message, bool queue, bool pop)
 		{
-			Emit_String(val, queue, -1, false, uint.MaxValue, null, null, pop, uint.MaxValue, -1);
+			Emit_String(message, queue, -1, false, uint.MaxValue, null, null, pop, uint.MaxValue, -1);
 		}
 
-		public void Emit_String(string val, bool queue, int sound_id, bool effects,
-		                        string val2 = null, string val3 = null)
+		public void Emit_String(string message, bool queue, int sound_id, bool effects,
+		                        string message2 = null, string message3 = null)
 		{
-			Emit_String(val, queue, sound_id, effects, uint.MaxValue, val2, val3, true, uint.MaxValue, -1);
+			Emit_String(message, queue, sound_id, effects, uint.MaxValue, message2, message3, true, uint.MaxValue, -1);
 		}
 
-		public void Emit_String(string val, bool queue, int sound_id, bool effects,
-		                        uint colour, string val2 = null, string val3 = null, bool pop = true,
+		public void Emit_String(string message, bool queue, int sound_id, bool effects,
+		                        uint colour, string message2 = null, string message3 = null, bool pop = true,
 		                        uint colour_2 = uint.MaxValue, int font_2 = -1)
 		{
 			// Queues only if asked and text is still showing; otherwise it emits at once and
@@ -218,9 +218,9 @@ namespace Surge
 			{
 				if (string_queue == null) string_queue = new Queue<StringQueueItem>();
 				StringQueueItem item;
-				item.message = val;
-				item.message2 = val2;
-				item.message3 = val3;
+				item.message = message;
+				item.message2 = message2;
+				item.message3 = message3;
 				item.sound_id = sound_id;
 				item.effects = effects;
 				item.colour = colour;
@@ -239,38 +239,38 @@ namespace Surge
 
 				// Lines stack downward from the zone centre: second 85 below, third 90 or 160
 				// below.
-				float yy = FMath.Floor(zone_pos.Y);
-				float yy2 = FMath.Floor(zone_pos.Y) + 85;
-				float yy3 = FMath.Floor(zone_pos.Y) + (string.IsNullOrEmpty(val2) ? 90 : 160);
+				float line1_y = FMath.Floor(zone_pos.Y);
+				float line2_y = FMath.Floor(zone_pos.Y) + 85;
+				float line3_y = FMath.Floor(zone_pos.Y) + (string.IsNullOrEmpty(message2) ? 90 : 160);
 
-				if ((string.IsNullOrEmpty(val2))&&(!string.IsNullOrEmpty(val3)))
+				if ((string.IsNullOrEmpty(message2))&&(!string.IsNullOrEmpty(message3)))
 				{
 					// With two or three lines, the whole block shifts up so it stays around the
 					// centre.
-					yy -= 32; yy2 -= 32; yy3 -= 32;
+					line1_y -= 32; line2_y -= 32; line3_y -= 32;
 				}
-				else if ((!string.IsNullOrEmpty(val2))&&(!string.IsNullOrEmpty(val3)))
+				else if ((!string.IsNullOrEmpty(message2))&&(!string.IsNullOrEmpty(message3)))
 				{
-					yy -= 87; yy2 -= 87; yy3 -= 87;
+					line1_y -= 87; line2_y -= 87; line3_y -= 87;
 				}
-				manager.Add_Particle_String(this, val, font_id, 
+				manager.Add_Particle_String(this, message, font_id, 
 				                            FMath.Floor(zone_pos.X), 
-				                            yy, 0,
+				                            line1_y, 0,
 				                            text_velocity_y, emit_text_damp, emit_text_life, emit_text_scale, colour, pop);
-				if (!string.IsNullOrEmpty(val2))
-				manager.Add_Particle_String(this, val2, font_2, 
+				if (!string.IsNullOrEmpty(message2))
+				manager.Add_Particle_String(this, message2, font_2, 
 				                            FMath.Floor(zone_pos.X), 
-				                            yy2, 0,
+				                            line2_y, 0,
 				                            text_velocity_y, emit_text_damp, emit_text_life, emit_text_scale * 0.75f, colour_2, pop);
 				emitted_float = 0;
-				if (!string.IsNullOrEmpty(val3))
+				if (!string.IsNullOrEmpty(message3))
 				{
-					manager.Add_Particle_String(this, val3, font_id, 
+					manager.Add_Particle_String(this, message3, font_id, 
 					                            FMath.Floor(zone_pos.X), 
-					                            yy3, 0,
+					                            line3_y, 0,
 					                            text_velocity_y, emit_text_damp, emit_text_life, emit_text_scale * 0.9f, colour, pop);
-					// val3 must parse as a float, or this throws after its text has been spawned.
-					emitted_float = float.Parse(val3);
+					// message3 must parse as a float, or this throws after its text has been spawned.
+					emitted_float = float.Parse(message3);
 				}
 				emitted_text = true;
 
@@ -279,7 +279,7 @@ namespace Surge
 					Emit_Anim(effect_id_main, 3f, 1.8f);
 
 					// Width and height use the static ParticleText font, not this emitter's font.
-					float width = (FontManager.Instance.Get_Font_Map(ParticleText.font_id).Get_Text_Width(val)* emit_text_scale * 0.7f);
+					float width = (FontManager.Instance.Get_Font_Map(ParticleText.font_id).Get_Text_Width(message)* emit_text_scale * 0.7f);
 					float height = (FontManager.Instance.Get_Font_Map(ParticleText.font_id).CharPixelHeight * emit_text_scale * 0.7f);
 
 					// Nine secondary sparkles are scattered over the text area.

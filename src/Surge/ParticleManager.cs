@@ -165,7 +165,7 @@ namespace Surge
 			}
 		}
 
-		public void Add_Particle_String(ParticleEmitter emitter, string val, 
+		public void Add_Particle_String(ParticleEmitter emitter, string text, 
 		                               int font, float px, float py, float vx, 
 		                               float vy, float damp, float life, float scale = 0.5f, 
 		                               uint colour = uint.MaxValue, bool pop = true)
@@ -177,7 +177,7 @@ namespace Surge
 				particle.id = particle_text_indices.Pop();
 				particle.emitter = emitter;
 				particle.field.font_id = font;
-				particle.field.Set_String(val);
+				particle.field.Set_String(text);
 				particle.field.Set_Colour(colour);
 				particle.Scale = scale;
 				particle.life = life;
