@@ -5,7 +5,7 @@ namespace Surge
 {
 	public class PlayingSound
 	{
-		public SoundPlayer sound;
+		public SoundPlayer player;
 		
 		public int id;
 		

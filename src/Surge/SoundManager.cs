@@ -141,8 +141,8 @@ namespace Surge
 					if(!playing_sounds[i].paused)
 					{
 						playing_sounds[i].paused = true;
-						playing_sounds[i].pause_pos = playing_sounds[i].sound.Position;
-						playing_sounds[i].sound.Stop();
+						playing_sounds[i].pause_pos = playing_sounds[i].player.Position;
+						playing_sounds[i].player.Stop();
 					}
 				}
 			}
@@ -156,7 +156,7 @@ namespace Surge
 					if(playing_sounds[i].paused)
 					{
 						playing_sounds[i].paused = false;
-						playing_sounds[i].sound.Play();
+						playing_sounds[i].player.Play();
 					}
 				}
 			}
@@ -174,7 +174,7 @@ namespace Surge
 				{
 					sound_found = true;
 					playing_sounds[i].paused = false;
-					playing_sounds[i].sound.Stop();
+					playing_sounds[i].player.Stop();
 				}
 			}
 			return sound_found;
@@ -261,14 +261,14 @@ namespace Surge
 			if(play_over_current && Playing_Sound(id))
 			{
 				ps = Get_Sound(id);
-				player = ps.sound;
+				player = ps.player;
 				player.Stop();
 			}
 			else
 			{
 				player = sound.CreatePlayer();
 				ps = new PlayingSound();
-				ps.sound = player;
+				ps.player = player;
 				ps.id = id;
 				playing_sounds.Add(ps);
 			}
@@ -299,10 +299,10 @@ namespace Surge
 			{
 				if(!playing_sounds[i].paused)
 				{
-					if(playing_sounds[i].sound.Status == SoundStatus.Stopped)
+					if(playing_sounds[i].player.Status == SoundStatus.Stopped)
 					{
-						playing_sounds[i].sound.Dispose();
-						playing_sounds[i].sound = null;
+						playing_sounds[i].player.Dispose();
+						playing_sounds[i].player = null;
 						playing_sounds.RemoveAt(i);
 					}
 				}
