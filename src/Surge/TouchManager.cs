@@ -39,13 +39,13 @@ namespace Surge
         public void Update()
         {
             // Reads touch data for device 0 only.
-            List<TouchData> td = Touch.GetData(0);
+            List<TouchData> raw_touches = Touch.GetData(0);
 
             // modify raw touch data to viewport coords
-            List<TouchData> md = new List<TouchData>(td.Count);
-            for (int i = 0; i < td.Count; i++)
+            List<TouchData> viewport_touches = new List<TouchData>(raw_touches.Count);
+            for (int i = 0; i < raw_touches.Count; i++)
             {
-                md.Add(Modify_Touch_To_Viewport(td[i]));
+                viewport_touches.Add(Modify_Touch_To_Viewport(raw_touches[i]));
             }
 
             // create touch objects or update existing ones
@@ -58,9 +58,9 @@ namespace Surge
             {
                 Boolean found=false;
                 // check for removed touches
-                for (int i = 0, max = md.Count; i < max; i++)
+                for (int i = 0, max = viewport_touches.Count; i < max; i++)
                 {
-                    if (md[i].ID == pair.Key)
+                    if (viewport_touches[i].ID == pair.Key)
                     {
                         found=true;
                         break;
@@ -84,13 +84,13 @@ namespace Surge
             }
 
             // add/update touches
-            for (j = 0; j < md.Count; j++)
+            for (j = 0; j < viewport_touches.Count; j++)
             {
-                id = md[j].ID;
-                touchData = md[j];
+                id = viewport_touches[j].ID;
+                touchData = viewport_touches[j];
                 // New touches start with previous equal to current, so HasMoved is false on their
                 // first frame.
-                if (touchDict.ContainsKey(md[j].ID) == false)
+                if (touchDict.ContainsKey(viewport_touches[j].ID) == false)
                 {				
                     touch = new TouchReference();
                     touch.id = id;
@@ -107,10 +107,10 @@ namespace Surge
             }
 
             // update touches
-            for (j = 0; j < md.Count; j++)
+            for (j = 0; j < viewport_touches.Count; j++)
             {
-                id = md[j].ID;
-                touchData = md[j];		
+                id = viewport_touches[j].ID;
+                touchData = viewport_touches[j];		
                 // Skipped entries leave the stored touch unchanged for this frame.
                 if ((touchData.Skip == false)&&(touchDict.ContainsKey(touchData.ID)==true))
                 {
@@ -314,26 +314,26 @@ namespace Surge
         }
 
 
-        private Boolean Check_Triangles(ref TouchReference touch, ref float[] vals, ref Matrix4 transform, Camera2D camera)
+        private Boolean Check_Triangles(ref TouchReference touch, ref float[] points, ref Matrix4 transform, Camera2D camera)
         {
             // Points are x, y, z triples, nine floats per triangle; leftover values past a
             // multiple of nine are ignored.
-            int triangles = vals.Length / 9;
+            int triangles = points.Length / 9;
             for (int i = 0; i < triangles; i++)
             {
-                Vector4 temp = new Vector4(vals[i * 9], vals[i * 9 + 1], vals[i * 9 + 2], 1);
-                Vector4 temp2 = new Vector4(vals[i * 9 + 3], vals[i * 9 + 4], vals[i * 9 + 5], 1);
-                Vector4 temp3 = new Vector4(vals[i * 9 + 6], vals[i * 9 + 7], vals[i * 9 + 8], 1);
-                temp = transform * temp;
-                temp2 = transform * temp2;
-                temp3 = transform * temp3;
+                Vector4 vertex1 = new Vector4(points[i * 9], points[i * 9 + 1], points[i * 9 + 2], 1);
+                Vector4 vertex2 = new Vector4(points[i * 9 + 3], points[i * 9 + 4], points[i * 9 + 5], 1);
+                Vector4 vertex3 = new Vector4(points[i * 9 + 6], points[i * 9 + 7], points[i * 9 + 8], 1);
+                vertex1 = transform * vertex1;
+                vertex2 = transform * vertex2;
+                vertex3 = transform * vertex3;
 
                 // The test is in clip space: the vertices go through the child's WVP and are
                 // compared with screen_coords, which maps the touch into that space.
                 Vector2 touch_position = touch.screen_coords;
-                Vector2 t1 = temp.Xy;
-                Vector2 t2 = temp2.Xy;
-                Vector2 t3 = temp3.Xy;
+                Vector2 t1 = vertex1.Xy;
+                Vector2 t2 = vertex2.Xy;
+                Vector2 t3 = vertex3.Xy;
 
                 Boolean _check = JMath.Barycentric(ref t1, ref t2, ref t3, ref touch_position);
                 if (_check == true)
