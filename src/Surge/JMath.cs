@@ -69,15 +69,15 @@ namespace Surge
         /// </summary>
         public static bool Vector_Intersection(Vector2 p1, Vector2 p2, Vector2 p3, Vector2 p4, out float u, out float v)
         {
-            bool flag = false;
+            bool intersects = false;
             Vector2 a = p2 - p1;
             Vector2 b = p1 - p3;
             Vector2 c = p4 - p3;
             float inv = 1/JMath.Vector2_Cross(c, a);
             u = JMath.Vector2_Cross(b, a) * inv;
 			v = JMath.Vector2_Cross(b, c) * inv;
-            if (0 <= u && u <= 1) if (0 <= v && v <= 1) flag = true;
-            return flag;
+            if (0 <= u && u <= 1) if (0 <= v && v <= 1) intersects = true;
+            return intersects;
         }
         public static bool Barycentric(ref Vector2 p0, ref Vector2 p1, ref Vector2 p2, ref Vector2 pos)
 	    {

@@ -87,12 +87,12 @@ namespace Surge
 
                 if (reader.HasAttributes) 
                 {
-                    string at = reader.GetAttribute("characters");
-                    string mn = reader.GetAttribute("menu_name");
+                    string characters = reader.GetAttribute("characters");
+                    string menu_name = reader.GetAttribute("menu_name");
                     // Only languages whose element has attributes get entries;
                     // Aggregate_Additional_Chars takes a missing one as no characters.
-                    additional_chars[languages[i]] = at;
-                    menu_names[languages[i]] = mn;
+                    additional_chars[languages[i]] = characters;
+                    menu_names[languages[i]] = menu_name;
                 }
             }
 

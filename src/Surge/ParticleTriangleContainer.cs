@@ -61,8 +61,8 @@ namespace Surge
 		public void Shatter_Box(float px, float py, float width, float height, int frame)
 		{
 			//should roughly make up original height & width
-			float ix = JMath.Random(px-(width*0.1f), px+(width*0.1f));
-			float iy = JMath.Random(py-(height*0.1f), py+(height*0.1f));
+			float break_x = JMath.Random(px-(width*0.1f), px+(width*0.1f));
+			float break_y = JMath.Random(py-(height*0.1f), py+(height*0.1f));
 			
 			float min_x = px-(width*0.5f);
 			float max_x = px+(width*0.5f);
@@ -92,8 +92,8 @@ namespace Surge
 				{
 					TriangleParticle tri = tri_pool.Get();
 				
-					tri.p0.x = ix;
-					tri.p0.y = iy;
+					tri.p0.x = break_x;
+					tri.p0.y = break_y;
 				
 					tri.p1.x = points[i-1].X;
 					tri.p1.y = points[i-1].Y;
@@ -106,8 +106,8 @@ namespace Surge
 					float avg_y = (tri.p0.y + tri.p1.y + tri.p2.y)/3.0f;
 
 					//get dist between tri and centre
-					float dist_x = (avg_x - ix);
-					float dist_y = (avg_y - iy);
+					float dist_x = (avg_x - break_x);
+					float dist_y = (avg_y - break_y);
 
 					// Outward push scales with the shard's distance from the break point, so outer
 					// shards fly faster.

@@ -44,20 +44,20 @@ namespace Surge
 			{
 				// The cast assumes every listed client passed Can_Render, so it is a triangle
 				// container.
-				ParticleTriangleContainer para = (ParticleTriangleContainer)e.Current;
+				ParticleTriangleContainer container = (ParticleTriangleContainer)e.Current;
 				
-				if(para.Can_Render() && (flags & para.Render_Flags) != 0)
+				if(container.Can_Render() && (flags & container.Render_Flags) != 0)
 				{
 					// Binds the texture only when it differs from the last one bound in this pass.
-					if(para.texture_id != tex){graphics.SetTexture(0, TextureManager.Instance.Get_Texture(para.texture_id));tex = para.texture_id;}
+					if(container.texture_id != tex){graphics.SetTexture(0, TextureManager.Instance.Get_Texture(container.texture_id));tex = container.texture_id;}
 					
-					Matrix4 wvp = para.wvp;
+					Matrix4 wvp = container.wvp;
 					Set_WVP(ref wvp);
 					// Buffers are filled at draw time, so this draws the triangle list as it
 					// stands now.
-					para.PopulateBuffer();
-					graphics.SetVertexBuffer(0, para.Vertices);
-					graphics.DrawArrays(DrawMode.Triangles, 0, para.Triangle_Count*3);
+					container.PopulateBuffer();
+					graphics.SetVertexBuffer(0, container.Vertices);
+					graphics.DrawArrays(DrawMode.Triangles, 0, container.Triangle_Count*3);
 				}	
 			}
 		}

@@ -18,7 +18,7 @@ namespace Surge
 		private int target_loop_frame;	// once target_frame reached animation, move onto this frame then loop animation
 		private float frame_pos;
 		private float rate;				// rate per second at which animation is playing
-		private bool ar = false;			// animation running? (playing/stopped)
+		private bool _playing = false;			// animation running? (playing/stopped)
 
 		public int Total_Frames { get { return total_frames; } }
 
@@ -35,7 +35,7 @@ namespace Surge
 				}
 		}
 
-		public bool playing { get { return ar; } private set { ar = value; } }
+		public bool playing { get { return _playing; } private set { _playing = value; } }
 
 		public QuadTextureAnim() : base()
 		{
