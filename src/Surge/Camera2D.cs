@@ -13,9 +13,9 @@ namespace Surge
         private Matrix4 projectionMatrix;
         private Matrix4 viewMatrix;
         private Matrix4 cam_matrix;
-        private Vector3 viewV0;
-        private Vector3 viewV1;
-        private Vector3 viewV2;
+        private Vector3 viewEye;
+        private Vector3 viewTarget;
+        private Vector3 viewUp;
         private float positionX;
         private float positionY;
         private float width;
@@ -45,9 +45,9 @@ namespace Surge
             projectionMatrix = Matrix4.Identity;
             viewMatrix = Matrix4.Identity;
             cam_matrix = Matrix4.Identity;
-            viewV0 = new Vector3(0,height,0);
-            viewV1 = new Vector3(0,height,1);
-            viewV2 = new Vector3(0,-1,0);
+            viewEye = new Vector3(0,height,0);
+            viewTarget = new Vector3(0,height,1);
+            viewUp = new Vector3(0,-1,0);
         }
 
         public void UpdateMatrices()
@@ -59,8 +59,8 @@ namespace Surge
                 Matrix4.Ortho(positionX, positionX + width, positionY, positionY + height, 32768, 0, out projectionMatrix);
                 // The eye sits at (0, height, 0) looking towards +z with -y as up, which flips y
                 // so scene y grows downward from height.
-                viewV0.Y = viewV1.Y = height;
-                Matrix4.LookAt(ref viewV0, ref viewV1, ref viewV2, out viewMatrix);
+                viewEye.Y = viewTarget.Y = height;
+                Matrix4.LookAt(ref viewEye, ref viewTarget, ref viewUp, out viewMatrix);
                 // Projection times view, so GetWVP only has to append the model matrix.
                 Matrix4.Multiply(ref projectionMatrix, ref viewMatrix, out cam_matrix);
                 dirty = false;

@@ -357,12 +357,12 @@ namespace Surge
         /// </summary>
         public int Pre_Render(Camera2D camera2D, bool do_render, bool do_matrices)
         {
-            int li = display_list.Count;
+            int count = display_list.Count;
             int depth = 0;
             // A hidden container suppresses rendering for its whole subtree, but depth numbering
             // still goes on.
             if (do_render) do_render = _visible;
-            for (int i = 0; i < li; i++)
+            for (int i = 0; i < count; i++)
             {
 
                 display_list[i].Depth = (++depth);
