@@ -10,7 +10,7 @@ namespace Surge
 	/// </summary>
 	public class GameOverMenu : SurgeMenuScreen
 	{
-		MenuButton button;
+		MenuButton play_again_button;
 		MenuButton ok_button;
 		MenuButton leaderboard_button;
 		bool goto_submission_page;
@@ -60,8 +60,8 @@ namespace Surge
 			{
 				message_field.Set_String("#BEAT_BEAT_TIME#");
 				
-				button.container.Visible = false;
-				button.Enabled = false;
+				play_again_button.container.Visible = false;
+				play_again_button.Enabled = false;
 				
 				leaderboard_button.container.Visible = false;
 				leaderboard_button.Enabled = false;
@@ -73,8 +73,8 @@ namespace Surge
 			{
 				message_field.Set_String("#NO_NEW_SCORE#");
 				
-				button.container.Visible = true;
-				button.Enabled = true;
+				play_again_button.container.Visible = true;
+				play_again_button.Enabled = true;
 				
 				leaderboard_button.container.Visible = false;
 				leaderboard_button.Enabled = false;
@@ -147,7 +147,7 @@ namespace Surge
 			// button_pos is set before the buttons are created; Create_Button places buttons at
 			// the given fractions of screen height.
 			button_pos = (int)(Definitions.Height * 0.6f);
-			button = Create_Button("#PLAY_AGAIN#", 0.58f, 1.0f);
+			play_again_button = Create_Button("#PLAY_AGAIN#", 0.58f, 1.0f);
 			// The leaderboard and OK buttons share the 0.73 slot. Added keeps only one of them
 			// visible at a time.
 			leaderboard_button = Create_Button("#LEADERBOARDS#", 0.73f, 1.0f);
@@ -170,7 +170,7 @@ namespace Surge
 				subdata.result = score_result;
 				subdata.menu_data = LeaderBoardShow.LOCAL;
 				
-				if (sender == button)
+				if (sender == play_again_button)
 				{
 					subdata.menu = SurgeMenus.MENU_PRE_GAME;
 				}
@@ -188,7 +188,7 @@ namespace Surge
 			}
 			else
 			{
-				if (sender == button)
+				if (sender == play_again_button)
 				{
 					Push_Screen(SurgeMenus.MENU_PRE_GAME);
 				}
