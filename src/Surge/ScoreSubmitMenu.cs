@@ -40,7 +40,7 @@ namespace Surge
 
 		protected FontPlotter message_field;
 
-		protected MenuButton button;
+		protected MenuButton ok_button;
 		protected bool retry_on_ok;
 
 		public ScoreSubmitMenu()
@@ -52,8 +52,8 @@ namespace Surge
 			base.Build();
 
 			this.button_pos = (int)(Definitions.Height * 0.75f);
-			this.button = this.Add_Button("#OK#");
-			this.button.tap_handler += this.Handle_OK_Press;
+			this.ok_button = this.Add_Button("#OK#");
+			this.ok_button.tap_handler += this.Handle_OK_Press;
 
 			this.message_field = new FontPlotter();
 			this.message_field.font_id = 0;
@@ -75,28 +75,28 @@ namespace Surge
 		{
 			this.current_data = (SubmitMenuData)data;
 			
-			bool first = false;
+			bool ask_name = false;
 			this.in_name = "";
 			string in_new_name = in_name;
 			this.title_field.Set_String("#SCORES#");
 
 			// OK stays hidden until a message needs it.
-			this.button.container.Visible = false;
-			this.button.Enabled = false;
+			this.ok_button.container.Visible = false;
+			this.ok_button.Enabled = false;
 
 			//  check through ze menus
 			//  if name is empty or first time or better
 			if (this.current_data.result.state == ScoreSubmissionState.BETTER)
 			{
-				first = true;
+				ask_name = true;
 			}
 			else if (!ScoreManager.Got_Online_Score)
 			{
-				first = true;
+				ask_name = true;
 			}
 			else if (string.IsNullOrEmpty(ScoreManager.local_name))
 			{
-				first = true;
+				ask_name = true;
 			}
 
 			//  set the name from the online name
@@ -106,7 +106,7 @@ namespace Surge
 				in_new_name = ScoreManager.Get_Online_Score().name;
 			}
 
-			if (first)
+			if (ask_name)
 			{
 				//  set up a name entry and ask the palyer for this name
 				this.Show_Input(in_new_name);
@@ -161,8 +161,8 @@ namespace Surge
 								//  send it up
 								ScoreManager.Post_Score(this.current_data.result.new_score, new_name).OnCompleteEvent += this.Handle_Score_Posted;
 
-								this.button.container.Visible = false;
-								this.button.Enabled = false;
+								this.ok_button.container.Visible = false;
+								this.ok_button.Enabled = false;
 							}
 						}
 					}
@@ -180,14 +180,14 @@ namespace Surge
 
 		private void Handle_Score_Posted(object sender, EventArgs e)
 		{
-			Online.PostHighScore score = (Online.PostHighScore)sender;
-			if (score.succeeded)
+			Online.PostHighScore post = (Online.PostHighScore)sender;
+			if (post.succeeded)
 			{
 				this.Next_Menu();
 			} else {
 				// Error 402 is treated as a rejected name and OK lets the player retry. Any other
 				// failure shows an error, and OK then leaves.
-				if ((int)score.errorCode == 402)
+				if (post.errorCode == Online.Errors.PROFANITY_DETECTED)
 				{
 					this.Show_Invalid_Message("#ERROR_TOORUDE#", true);
 				}
@@ -199,8 +199,8 @@ namespace Surge
 
 					//  submit failed
 					this.retry_on_ok = false;
-					this.button.container.Visible = true;
-					this.button.Enabled = true;
+					this.ok_button.container.Visible = true;
+					this.ok_button.Enabled = true;
 				}
 			}
 		}
@@ -212,11 +212,11 @@ namespace Surge
 			this.message_field.Set_String(message);
 
 			//  button on
-			this.button.container.Visible = true;
-			this.button.Enabled = true;
+			this.ok_button.container.Visible = true;
+			this.ok_button.Enabled = true;
 		}
 
-		private void Show_Input(string default_message)
+		private void Show_Input(string default_name)
 		{
 			if (this.current_input != null)
 			{
@@ -225,7 +225,7 @@ namespace Surge
 			}
 
 			this.current_input = new TextInputDialog();
-			this.current_input.Text = default_message;
+			this.current_input.Text = default_name;
 			this.current_input.Mode = TextInputMode.Letter;
 			this.current_input.Open();
 		}
