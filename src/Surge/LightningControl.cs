@@ -161,14 +161,14 @@ namespace Surge
 
 			int count = lines.Count;
 			int		index;
-			float		moo;
+			float		unit;
 			for ( int i = 0; i < count; i++ )
 			{
 				if ( lines[i].can_intersect == true )
 				{
-					if ( lines[i].Check_Line_Intersect( p1, p2, out moo, out index ) == true )
+					if ( lines[i].Check_Line_Intersect( p1, p2, out unit, out index ) == true )
 					{
-						lines[i].Insert_Point( index, moo );
+						lines[i].Insert_Point( index, unit );
 						// The new point sits at index+1, after the segment start.
 						lines[i].Get_Position( index+1, out intersect_point.X, out intersect_point.Y );
 

@@ -176,12 +176,12 @@ namespace Surge
 		private void Update_Colour()
 		{
 			// Forces full alpha on top of the stored RGB value.
-			uint		unselected_colour = (uint) (unchecked( (int) 0xFF000000 ) + (int) GameDefinitions.DIM_COLOURS[ colour_id ]);
-			uint		selected_colour = (uint) (unchecked( (int) 0xFF000000 ) + (int) GameDefinitions.COLOURS[ colour_id ]);
+			uint		unselected_colour = 0xFF000000 + GameDefinitions.DIM_COLOURS[ colour_id ];
+			uint		selected_colour = 0xFF000000 + GameDefinitions.COLOURS[ colour_id ];
 			uint		failed_colour = 0xFFFF0000;
 
-			uint		on_screen_unselected_colour = (uint) (unchecked( (int) 0xFF000000 ) + (int) GameDefinitions.ON_SCREEN_LINE_COLOUR_DIM);
-			uint		on_screen_selected_colour = (uint) (unchecked( (int) 0xFF000000 ) + (int) GameDefinitions.ON_SCREEN_LINE_COLOUR);
+			uint		on_screen_unselected_colour = 0xFF000000 + GameDefinitions.ON_SCREEN_LINE_COLOUR_DIM;
+			uint		on_screen_selected_colour = 0xFF000000 + GameDefinitions.ON_SCREEN_LINE_COLOUR;
 			uint		on_screen_failed_colour = 0xFFFF0000;
 
 			uint		colour;
@@ -217,7 +217,7 @@ namespace Surge
 				quad.Set_Colour( 0xFFFFFFFF );
 				quad.SetWidth( 25 );
 				quad.SetHeight( 25 );
-				quad.Render_Flags = 2;
+				quad.Render_Flags = RenderControl.RENDER_FLAG_OFF_SCREEN;
 
 				PulseInfo		pulse = new PulseInfo();
 				pulse.display = quad;
