@@ -259,7 +259,7 @@ namespace Surge {
 			MenuLightningStringInfo info = new MenuLightningStringInfo();
 			LightningString lightning = new LightningString(grid_x_max);
 			lightning.Set_On_Screen_Colour(872415231u);
-			lightning.Render_Flags |= 2u;
+			lightning.Render_Flags |= RenderControl.RENDER_FLAG_OFF_SCREEN;
 			lightning.screen_width = 2;
 			lightning.off_screen_width = 2;
 			info.lightning = lightning;

@@ -171,7 +171,7 @@ namespace Surge
 			warning_flash.SetVertexColour(2, 0x88FF0000);
 			warning_flash.SetVertexColour(3, 0x88FF0000);
 			
-			warning_flash.Render_Flags = 2u;
+			warning_flash.Render_Flags = RenderControl.RENDER_FLAG_OFF_SCREEN;
 			
 			// Create the pressure warning field
 			// > > > > > > > > > > > > > > > >

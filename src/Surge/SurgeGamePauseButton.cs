@@ -4,7 +4,7 @@ namespace Surge {
 	/// </summary>
 	public class SurgeGamePauseButton : MenuButton {
 		public SurgeGamePauseButton() {
-			back.Render_Flags = 1u;
+			back.Render_Flags = RenderControl.RENDER_FLAG_SCREEN;
 		}
 
 		/// <summary>

@@ -485,7 +485,7 @@ namespace Surge
 		}
 		
 		/// <summary>
-		/// Flag values 3 and 1 are passed straight to the quad's render flags.
+		/// On, the back quad draws in both the screen and off-screen passes; off, on screen only.
 		/// </summary>
 		public bool Off_Screen_Render
 		{
@@ -493,11 +493,11 @@ namespace Surge
 			{ 
 				if (value)
 				{
-					back.Render_Flags = 3u;
+					back.Render_Flags = RenderControl.RENDER_FLAG_SCREEN | RenderControl.RENDER_FLAG_OFF_SCREEN;
 				}
 				else
 				{
-					back.Render_Flags = 1u;
+					back.Render_Flags = RenderControl.RENDER_FLAG_SCREEN;
 				}
 			}
 		}
