@@ -36,16 +36,16 @@ namespace Surge
 			Time.perf_mask = 0;
 			
 			//get ratio to base switch
-			int md_width = graphics.GetFrameBuffer().Width;
-			int md_height = graphics.GetFrameBuffer().Height;
-			float md_ratio = graphics.GetFrameBuffer().AspectRatio;
+			int frame_width = graphics.GetFrameBuffer().Width;
+			int frame_height = graphics.GetFrameBuffer().Height;
+			float frame_ratio = graphics.GetFrameBuffer().AspectRatio;
 			
 			// 1196x720 is the design resolution; each ratio shows how the real framebuffer
 			// compares to it on that axis.
-			float width_ratio = ((float)md_width / 1196f);
-			float height_ratio = ((float)md_height / 720f);
+			float width_ratio = ((float)frame_width / SurgeDefintions.INTENDED_WIDTH);
+			float height_ratio = ((float)frame_height / SurgeDefintions.INTENDED_HEIGHT);
 			
-			float base_ratio = 1196f / 720f;
+			float base_ratio = (float)SurgeDefintions.INTENDED_WIDTH / SurgeDefintions.INTENDED_HEIGHT;
 			
 			//calculate how much to divide by to make largest num as 1.0f
 			float div = FMath.Max(width_ratio, height_ratio);
@@ -60,33 +60,33 @@ namespace Surge
 			
 			// This value is overwritten a few lines below, so Ratio always ends up as the design
 			// aspect.
-			Definitions.Ratio = md_ratio;
+			Definitions.Ratio = frame_ratio;
 			
-			Definitions.Width = 1196;
-			Definitions.Height = 720;
+			Definitions.Width = SurgeDefintions.INTENDED_WIDTH;
+			Definitions.Height = SurgeDefintions.INTENDED_HEIGHT;
 			
 			Definitions.Ratio = base_ratio;
 			
-			Definitions.Actual_Width = md_width;
-			Definitions.Actual_Height = md_height;
+			Definitions.Actual_Width = frame_width;
+			Definitions.Actual_Height = frame_height;
 			
-			Definitions.Viewport_Width = md_width;
-			Definitions.Viewport_Height = md_height;
+			Definitions.Viewport_Width = frame_width;
+			Definitions.Viewport_Height = frame_height;
 			
 			// A screen narrower than 1196/720 keeps the full width and shrinks the viewport
 			// height, with bars at top and bottom.
-			if (base_ratio > md_ratio) // wider than target, so letterboxed top and bottom
+			if (base_ratio > frame_ratio) // wider than target, so letterboxed top and bottom
 			{
-				Definitions.Viewport_Height = (int)(md_height *scale);
+				Definitions.Viewport_Height = (int)(frame_height *scale);
 				Definitions.Viewport_X = 0;
-				Definitions.Viewport_Y = (md_height - Definitions.Viewport_Height) / 2;
+				Definitions.Viewport_Y = (frame_height - Definitions.Viewport_Height) / 2;
 			}
-			else if (base_ratio < md_ratio) // narrower than target, so letterbox left and right
+			else if (base_ratio < frame_ratio) // narrower than target, so letterbox left and right
 			{
 				// A 1920x1080 screen (ratio 1.78) gives a scale of about 0.94 and a viewport width
 				// of about 1793, with bars left and right.
-				Definitions.Viewport_Width = (int)(md_width * scale);
-				Definitions.Viewport_X = (md_width - Definitions.Viewport_Width) / 2;
+				Definitions.Viewport_Width = (int)(frame_width * scale);
+				Definitions.Viewport_X = (frame_width - Definitions.Viewport_Width) / 2;
 				Definitions.Viewport_Y = 0;
 			}
 			else
@@ -96,7 +96,7 @@ namespace Surge
 			}
 			
 			// Design units per real pixel, based on height, e.g. 720/1080 = 0.67.
-			Definitions.Scale = (float)Definitions.Height / md_height;
+			Definitions.Scale = (float)Definitions.Height / frame_height;
 			
 			ShaderManager.Initialise();
 			
@@ -149,7 +149,7 @@ namespace Surge
 			
 			Console.WriteLine("localisation");
 			//localisation
-			LocalisationManager.Initialise("/Application/assets/localisation/localisation.xml");
+			LocalisationManager.Initialise(SurgeDefintions.LOCALISATION_LOCATION);
 			
 			LocalisationManager.Instance.elected_language = "en";
 			
