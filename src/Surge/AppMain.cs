@@ -53,13 +53,13 @@ namespace Surge
 					sw.Start();
 					Time.Start_Perf_Timer();
 					Update();
-					long up = sw.ElapsedTicks; 
+					long update_ticks = sw.ElapsedTicks; 
 					
 					sw.Reset();
 					 sw.Start();
 					Time.Start_Perf_Timer();
 					Render();
-					long re = sw.ElapsedTicks;
+					long render_ticks = sw.ElapsedTicks;
 				}
 			}
 			catch (System.Threading.ThreadAbortException e)
