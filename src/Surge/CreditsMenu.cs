@@ -112,15 +112,15 @@ public class CreditsMenu : SurgeMenuScreen
 		top = (int)(Definitions.Height * 0.2f);
 		bottom = (int)(Definitions.Height * 0.98f);
 		
-		int line = 4;
-		int title = 3;
-		int line_height = FontManager.Instance.Get_Font_Height(line);
-		int title_height = FontManager.Instance.Get_Font_Height(title);
+		int line_font = 4;
+		int title_font = 3;
+		int line_height = FontManager.Instance.Get_Font_Height(line_font);
+		int title_height = FontManager.Instance.Get_Font_Height(title_font);
 		
 		List<Credit_Line> lines = new List<Credit_Line>();
 
 		max_pos = 0;
-		int p = 0;
+		int line_y = 0;
 		
 		bool do_title = false;
 		
@@ -130,14 +130,14 @@ public class CreditsMenu : SurgeMenuScreen
 				continue;
 			} else if (credit_strings[i] == "*") {
 				do_title = false;
-				p += line_height;
+				line_y += line_height;
 				continue;
 			}
 			
 			Credit_Line cl = new Credit_Line();
 			
 			cl.text = credit_strings[i];
-			cl.py = p;
+			cl.py = line_y;
 			
 			FontPlotter fp = new FontPlotter();
 			
@@ -148,13 +148,13 @@ public class CreditsMenu : SurgeMenuScreen
 			cl.display = fp;
 			
 			if (do_title) {
-				fp.font_id = title;
+				fp.font_id = title_font;
 				cl.height = title_height;
-				p += title_height;
+				line_y += title_height;
 			} else {
-				fp.font_id = line;
+				fp.font_id = line_font;
 				cl.height = line_height;
-				p += line_height;
+				line_y += line_height;
 			}
 			
 			container.Add_Child(fp);
@@ -165,7 +165,7 @@ public class CreditsMenu : SurgeMenuScreen
 		
 		// Scroll distance is the content height plus the visible band, so the last line fully
 		// leaves before the reset.
-		max_pos = (int)(p + ((bottom - top)*1f));
+		max_pos = (int)(line_y + ((bottom - top)*1f));
 		
 		credit_lines = lines.ToArray();
 
@@ -199,10 +199,10 @@ public class CreditsMenu : SurgeMenuScreen
 	
 	public void Reset_Scroll()
 	{
-		int title = FontManager.Instance.Get_Font_Height(4);
+		int line_height = FontManager.Instance.Get_Font_Height(4);
 		
 		// Restarts half a line height in.
-		pos = title * 0.5f;
+		pos = line_height * 0.5f;
 	}
 	
 	public float Alpha_For_Line(int index)
@@ -211,13 +211,13 @@ public class CreditsMenu : SurgeMenuScreen
 			
 		int height = credit_lines[index].height;
 		
-		float u = ((float)y - top)/alpha_fade_dist;
-		float l = ((float)bottom - (y + height))/alpha_fade_dist;
+		float top_fade = ((float)y - top)/alpha_fade_dist;
+		float bottom_fade = ((float)bottom - (y + height))/alpha_fade_dist;
 		
 		// Fades over alpha_fade_dist pixels near either edge. 25 pixels from the top gives an
 		// alpha of 0.5.
-		if (u < 1 || l < 1) {
-			return FMath.Min(u, l);
+		if (top_fade < 1 || bottom_fade < 1) {
+			return FMath.Min(top_fade, bottom_fade);
 		} else {
 			return 1;
 		}
