@@ -68,7 +68,7 @@ namespace Surge
 			// Frames divided by total seconds; e.g. 10 frames in 0.2 s gives 50. Until all slots
 			// are filled, the zeros make this value too high, and if every delta is zero the
 			// division gives infinity.
-			fps_target = FMath.Floor((float)FPS_FRAMES_AVERAGE / total) ;
+			fps_target = FMath.Floor(FPS_FRAMES_AVERAGE / total) ;
 			
 			// A factor of 1 means no smoothing: fps_val jumps straight to the target each frame.
 			fps_val += (fps_target - fps_val) * 1f;
