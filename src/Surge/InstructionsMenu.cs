@@ -64,10 +64,10 @@ namespace Surge
             base.Added(data);
 
             // This picks a new tip each time the screen is added, not once at build time. If
-            // JMath.RandomI(6) returns 0..5, num is 1..6, so the tip string keys must cover that
+            // JMath.RandomI(6) returns 0..5, tip_number is 1..6, so the tip string keys must cover that
             // whole range.
-            int num = 1 + JMath.RandomI(6);
-            tip_field.Set_String("#TIP_TITLE# #TIP_BODY_" + num + "#");
+            int tip_number = 1 + JMath.RandomI(6);
+            tip_field.Set_String("#TIP_TITLE# #TIP_BODY_" + tip_number + "#");
         }
 
         #endregion
