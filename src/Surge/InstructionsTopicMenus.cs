@@ -8,8 +8,8 @@ namespace Surge {
 		protected FontPlotter dash1;
 		protected FontPlotter dash2;
 		protected FontPlotter dash3;
-		protected FontPlotter field2;
-		protected FontPlotter field3;
+		protected FontPlotter body_field_2;
+		protected FontPlotter body_field_3;
 
 		public InstructionsControlsMenu() {
 		}
@@ -23,14 +23,14 @@ namespace Surge {
 				TextureDefinitions.ID_INSTR_4
 			};
 
-			field2 = new FontPlotter();
-			// field2 copies the body field's font, width and scale so the second paragraph matches
+			body_field_2 = new FontPlotter();
+			// body_field_2 copies the body field's font, width and scale so the second paragraph matches
 			// the first.
-			field2.font_id = body_field.font_id;
-			field2.PositionX = body_field.PositionX;
-			field2.Set_Multiline(true);
-			field2.Set_Width(body_field.Get_Width());
-			field2.ScaleX = field2.ScaleY = body_field.ScaleX;
+			body_field_2.font_id = body_field.font_id;
+			body_field_2.PositionX = body_field.PositionX;
+			body_field_2.Set_Multiline(true);
+			body_field_2.Set_Width(body_field.Get_Width());
+			body_field_2.ScaleX = body_field_2.ScaleY = body_field.ScaleX;
 
 			dash1 = new FontPlotter();
 			dash1.font_id = body_field.font_id;
@@ -44,13 +44,13 @@ namespace Surge {
 			dash2.PositionX = body_field.PositionX;
 			dash2.ScaleX = dash2.ScaleY = body_field.ScaleX;
 
-			container.Add_Child(field2);
+			container.Add_Child(body_field_2);
 			container.Add_Child(dash1);
 			container.Add_Child(dash2);
 
 			dash1.Set_String("-");
 			dash2.Set_String("-");
-			field2.Set_String("#INS_BODY_CONTROLS_2#");
+			body_field_2.Set_String("#INS_BODY_CONTROLS_2#");
 
 			page_title = "#INS_TITLE_CONTROLS#";
 			// One page only, so the arrows are hidden and the page counter is dropped from the
@@ -68,7 +68,7 @@ namespace Surge {
 			base.Added(data);
 			// Placed here rather than in Build because it needs the body height, which is only
 			// known once base.Added has set the page text.
-			field2.PositionY = dash2.PositionY = body_field.PositionY + body_field.Get_Height() + 5f;
+			body_field_2.PositionY = dash2.PositionY = body_field.PositionY + body_field.Get_Height() + 5f;
 		}
 
 		protected override void Set_Page(int index) {
