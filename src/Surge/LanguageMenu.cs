@@ -25,13 +25,13 @@ public class LanguageMenu : SurgeMenuScreen
 		
 		back_button.container.Visible = true;
 		
-		int l = LocalisationManager.Instance.languages.Length;
+		int language_count = LocalisationManager.Instance.languages.Length;
 		
 		Set_Title ("#LANGUAGE#");
 
 		// Button order matches languages, so a button's index is its language index.
-		buttons = new List<MenuButton>(l);
-		for (int i = 0; i < l; i++) {
+		buttons = new List<MenuButton>(language_count);
+		for (int i = 0; i < language_count; i++) {
 			buttons.Add ( Add_Button( LocalisationManager.Instance.Get_Menu_Name(i), 1f ));
 		}
 	}
@@ -61,11 +61,11 @@ public class LanguageMenu : SurgeMenuScreen
 	
 	protected void Update_Toggle()
 	{
-		int l = LocalisationManager.Instance.languages.Length;
-		string e = LocalisationManager.Instance.elected_language;
+		int language_count = LocalisationManager.Instance.languages.Length;
+		string elected = LocalisationManager.Instance.elected_language;
 		
-		for (int i = 0; i < l; i++) {
-			if (LocalisationManager.Instance.languages[i] == e) buttons[i].Toggled = true;
+		for (int i = 0; i < language_count; i++) {
+			if (LocalisationManager.Instance.languages[i] == elected) buttons[i].Toggled = true;
 			else buttons[i].Toggled = false;
 		}
 	}
