@@ -10,7 +10,7 @@ namespace Surge
         private QuadTexture back;
 
         private FontPlotter title_field;
-        private FontPlotter field;
+        private FontPlotter message_field;
 
         #endregion
 
@@ -36,20 +36,20 @@ namespace Surge
             title_field.PositionX = x;
             title_field.font_id = 5;
 
-            field = new FontPlotter();
-            field.PositionX = x;
-            field.alignV = QuadAlign.None;
-            field.font_id = 5;
+            message_field = new FontPlotter();
+            message_field.PositionX = x;
+            message_field.alignV = QuadAlign.None;
+            message_field.font_id = 5;
 
             container.Add_Child(back);
             container.Add_Child(title_field);
-            container.Add_Child(field);
+            container.Add_Child(message_field);
         }
 
         public void Set_Alpha(float value)
         {
             // Only the body text and the backing fade. The title's alpha is never changed here.
-            field.colour[3] = back.colour[3] = value;
+            message_field.colour[3] = back.colour[3] = value;
         }
 
         public void Show_Info(PopupInfo info)
@@ -64,7 +64,7 @@ namespace Surge
                 title_field.Visible = true;
                 title_field.Set_String("#TROPHY_AWARDED#");
                 title_field.PositionY = -37.0f;
-                field.PositionY = 20.0f;
+                message_field.PositionY = 20.0f;
                 title_field.ScaleX = title_field.ScaleY = 0.8f;
             }
             else if(info.type == PopupType.POPUP_HIGHSCORE)
@@ -72,10 +72,10 @@ namespace Surge
                 back.frame = 1;
                 title_field.Visible = false;
                 // The highscore popup has no title, so the message sits nearer the centre.
-                field.PositionY = 10.0f;
+                message_field.PositionY = 10.0f;
             }
 
-            field.Set_String(info.message);
+            message_field.Set_String(info.message);
         }
 
         #endregion
