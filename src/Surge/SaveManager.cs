@@ -93,18 +93,18 @@ public class SaveManager
 
 			ScoreManager.Set_Best_Local_Score( binReader.ReadInt32() );
 			
-			int i = binReader.ReadInt32();
-			LocalisationManager.Instance.elected_language = LocalisationManager.Instance.languages[i];
+			int language_index = binReader.ReadInt32();
+			LocalisationManager.Instance.elected_language = LocalisationManager.Instance.languages[language_index];
 			
 			Console.WriteLine(" music {0}, score {1}, language {2} ",
-				SoundManager.Music_Volume, ScoreManager.Get_Best_Local_Score(), i);
+				SoundManager.Music_Volume, ScoreManager.Get_Best_Local_Score(), language_index);
 			
 			TrophyManager.Read_Data(binReader);
 			
 			// These fields are read only while data remains, so a shorter file leaves the current
 			// values in place.
 			if (binReader.BaseStream.Position < binReader.BaseStream.Length) GameDefinitions.DO_TUTORIAL = binReader.ReadBoolean();
-			for (i = 0; i < GameDefinitions.BLOCK_TUTORIALS.Length; i++) {
+			for (int i = 0; i < GameDefinitions.BLOCK_TUTORIALS.Length; i++) {
 				if (binReader.BaseStream.Position < binReader.BaseStream.Length)
 					GameDefinitions.BLOCK_TUTORIALS[i] = binReader.ReadBoolean();
 			}
