@@ -94,14 +94,13 @@ public class SoundSlider
 	
 	private void Update_Drag_Value()
 	{
-		Vector2 g_pos = container.Get_Touch_Position_Local(drag_id);
+		Vector2 touch_pos = container.Get_Touch_Position_Local(drag_id);
 		
 		// drag_off keeps the handle where it was grabbed, so it does not jump to the finger.
-		float c = JMath.Clamp(drag_off + g_pos.X, left_x, right_x);
-		slide_handle.PositionX = c;
+		float handle_x = JMath.Clamp(drag_off + touch_pos.X, left_x, right_x);
+		slide_handle.PositionX = handle_x;
 		
-		float value = JMath.Map(c, left_x, right_x, 0, 1);
-		slider_value = value;
+		slider_value = JMath.Map(handle_x, left_x, right_x, 0, 1);
 	}
 	
 	private void Start_Drag(int touch_id)
@@ -111,9 +110,9 @@ public class SoundSlider
 			dragging = true;
 			drag_id = touch_id;
 			
-			Vector2 g_pos = container.Get_Touch_Position_Local(drag_id);
+			Vector2 touch_pos = container.Get_Touch_Position_Local(drag_id);
 			
-			drag_off = slide_handle.PositionX - g_pos.X;
+			drag_off = slide_handle.PositionX - touch_pos.X;
 			
 			// Moves and releases come through the global handler, so the drag keeps going when the
 			// finger leaves the handle. Stop_Drag removes it again.
