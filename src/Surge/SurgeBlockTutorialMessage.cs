@@ -53,9 +53,9 @@ namespace Surge
 
 			blocks_to_show = new Stack<TileType>();
 
-			float ic_x,ic_y;
-			ic_x = Definitions.Width * 0.6f;
-			ic_y = Definitions.Height * 0.19f;
+			float panel_width,icon_top;
+			panel_width = Definitions.Width * 0.6f;
+			icon_top = Definitions.Height * 0.19f;
 
 			icon_size = 120.0f;
 
@@ -92,21 +92,21 @@ namespace Surge
 			title_field.font_id = (int)Fonts.FONT_SMALL_BOLD;
 			body_field.font_id = (int)Fonts.FONT_SMALL;
 
-			float container_width = ic_x;
+			float container_width = panel_width;
 
-			// The icon is centred on a point half an icon in from the left edge of a column ic_x
+			// The icon is centred on a point half an icon in from the left edge of a column panel_width
 			// wide, which is itself centred on screen. For example, with a width of 960 the column
 			// is 576 wide and the icon centre is at 480 - 288 + 60 = 252.
 			icon.PositionX = tile.PositionX = (Definitions.Width * 0.5f) - (container_width * 0.5f) + (icon_size * 0.5f);
-			icon.PositionY = tile.PositionY = ic_y + (icon_size * 0.5f);
+			icon.PositionY = tile.PositionY = icon_top + (icon_size * 0.5f);
 
 			body_field.PositionX = (Definitions.Width * 0.5f) - (container_width * 0.5f);
 			body_field.PositionY = icon.PositionY + (icon_size * 0.5f) + 10.0f;
 
 			title_field.PositionX = icon.PositionX + (icon_size * 0.5f) + 10.0f;
-			title_field.PositionY = ic_y + (icon_size * 0.5f);
+			title_field.PositionY = icon_top + (icon_size * 0.5f);
 
-			body_field.Set_Width(ic_x);
+			body_field.Set_Width(panel_width);
 			body_field.Set_Multiline(true);
 
 			ok_button.container.PositionX = Definitions.Width * 0.5f;
@@ -150,20 +150,20 @@ namespace Surge
 			{
 				if (kvp.Value)
 				{
-					TileType t = kvp.Key;
+					TileType type = kvp.Key;
 					// SWITCHER2 and SWITCHER4 are folded into SWITCHER3, so a round with several
 					// switcher kinds queues a single switcher tutorial.
-					if (t == TileType.SWITCHER2 || t == TileType.SWITCHER4)
+					if (type == TileType.SWITCHER2 || type == TileType.SWITCHER4)
 					{
-						t = TileType.SWITCHER3;
+						type = TileType.SWITCHER3;
 					}
 					// The Contains check stops a second queued copy when both the folded and
 					// unfolded switcher keys are present.
-					if (type_texts.ContainsKey(t) && !blocks_to_show.Contains(t))
+					if (type_texts.ContainsKey(type) && !blocks_to_show.Contains(type))
 					{
-						if (!GameDefinitions.BLOCK_TUTORIALS[type_texts[t]])
+						if (!GameDefinitions.BLOCK_TUTORIALS[type_texts[type]])
 						{
-							blocks_to_show.Push(t);
+							blocks_to_show.Push(type);
 						}
 					}
 				}
@@ -221,10 +221,10 @@ namespace Surge
 						// FRENZY uses its own texture, scaled by the ratio of its frame width to
 						// the block sheet's frame width. For example, a 240 frame against a 120
 						// frame gives an icon 240 wide.
-						float s = icon_size * ((float)TextureManager.Instance.Get_Texture_Info(TextureDefinitions.ID_GAME_BLOCK_ICON_FRENZY).frame_width / (float)TextureManager.Instance.Get_Texture_Info(TextureDefinitions.ID_GAME_BLOCKS).frame_width);
+						float frenzy_size = icon_size * ((float)TextureManager.Instance.Get_Texture_Info(TextureDefinitions.ID_GAME_BLOCK_ICON_FRENZY).frame_width / TextureManager.Instance.Get_Texture_Info(TextureDefinitions.ID_GAME_BLOCKS).frame_width);
 						icon.Texture = TextureDefinitions.ID_GAME_BLOCK_ICON_FRENZY;
-						icon.SetWidth(s);
-						icon.SetHeight(s);
+						icon.SetWidth(frenzy_size);
+						icon.SetHeight(frenzy_size);
 						icon.frame = 0;
 						break;
 				}
