@@ -288,7 +288,7 @@ namespace Surge
 		    float combined_pres = (left_pres + right_pres) * 0.5f;
 		    int mapped_pres = (int)FMath.Round(JMath.Map(combined_pres, 0f, 1f, 0f, 100f));
 		    
-		    string colour_code = mapped_pres.ToString() + "%";
+		    string pressure_text = mapped_pres.ToString() + "%";
 		    
 		    pressure_unit = combined_pres;
 		    
