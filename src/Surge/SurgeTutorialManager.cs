@@ -512,32 +512,32 @@ namespace Surge{
 			// Records only the first status seen after the gauges are on. Once vent_stage_status
 			// is nonzero, later calls are ignored.
 			if(vent_stage_status==0&&vent_stage_gauges_on){
-				int s=0;
+				int max_status=0;
 				for(int i=0;i<status.Length;i++){
-					s=Math.Max(status[i],s);
+					max_status=Math.Max(status[i],max_status);
 				}
-				if(s>0){
+				if(max_status>0){
 					Show_Message("#TUTORIAL_TEXT_6B#",GameDefinitions.TUT_MESSAGE_Y_UNIT_VENTS);
 					vent_stage_guage_message=true;
 				}
-				vent_stage_status=s;
+				vent_stage_status=max_status;
 			}
 		}
 	}
 	public void Vent_Report(int[] report){
 		if(tut_stage==STAGE_VENT){
 			if(vent_stage_report==0&&vent_stage_gauges_on){
-				int r=0;
+				int max_report=0;
 				for(int i=0;i<report.Length;i++){
-					r=Math.Max(report[i],r);
+					max_report=Math.Max(report[i],max_report);
 				}
-				if(r>0){
+				if(max_report>0){
 					Show_Message("#TUTORIAL_TEXT_9#",GameDefinitions.TUT_MESSAGE_Y_UNIT_VENTS);
 					vent_stage_drain_message=true;
 					vent_stage_drain_acc=GameDefinitions.TUT_MESSAGE_LIFE_STAR*1.5f;
 					vent_stage_draining=true;
 				}
-				vent_stage_report=r;
+				vent_stage_report=max_report;
 			}
 		}else if(tut_stage==STAGE_VENT_BONUS){
 			// vent_total becomes min(2, report[0], report[1]), so it equals 2 only when both
@@ -664,8 +664,7 @@ public class SurgeTutorialMessageDisplay{
 			fade_acc+=Time.game_delta;
 			// Maps fade_acc from 0 to 0.1 onto alpha 1 down to 0. For example, at 0.05 seconds the
 			// alpha is 0.5.
-			float a=JMath.Map(fade_acc,0,fade_time,1,0);
-			message_field.Alpha=a;
+			message_field.Alpha=JMath.Map(fade_acc,0,fade_time,1,0);
 			if(fade_acc>=fade_time){
 				fading=false;
 				current_info=null;
@@ -678,8 +677,7 @@ public class SurgeTutorialMessageDisplay{
 		}else if(current_info!=null){
 			message_acc+=Time.game_delta;
 			if(message_acc<fade_time){
-				float a=JMath.Map(message_acc,0,fade_time,0,1);
-				message_field.Alpha=a;
+				message_field.Alpha=JMath.Map(message_acc,0,fade_time,0,1);
 			}else{
 				message_field.Alpha=1;
 			}
