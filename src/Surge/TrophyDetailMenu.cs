@@ -67,33 +67,33 @@ namespace Surge
 
 		public override void Added(object data)
 		{
-			int i = (int)data;
+			int trophy_id = (int)data;
 
 			// Keys are 1-based, matching TrophyButton.
-			this.title_field.Set_String("#TROPHY_SHORT_" + (i + 1).ToString() + "#");
-			this.message_field.Set_String("#TROPHY_LONG_" + (i + 1).ToString() + "#");
+			this.title_field.Set_String("#TROPHY_SHORT_" + (trophy_id + 1).ToString() + "#");
+			this.message_field.Set_String("#TROPHY_LONG_" + (trophy_id + 1).ToString() + "#");
 
 			//  post progress if we need to
 			float progress = 0;
 			bool post_progress = false;
 
-			switch (i)
+			switch (trophy_id)
 			{
 				// These thresholds repeat those in TrophyManager (100000, 500000 and 1000), so
 				// they must change together.
 				case TrophyManager.TROPHY_COMMITTED:
 					post_progress = true;
-					progress = (float)TrophyManager.blocks_destroyed / 100000.0f;
+					progress = TrophyManager.blocks_destroyed / 100000.0f;
 					break;
 
 				case TrophyManager.TROPHY_TENACIOUS:
 					post_progress = true;
-					progress = (float)TrophyManager.blocks_destroyed / 500000.0f;
+					progress = TrophyManager.blocks_destroyed / 500000.0f;
 					break;
 
 				case TrophyManager.TROPHY_COMPETENT:
 					post_progress = true;
-					progress = (float)TrophyManager.vents_opened / 1000.0f;
+					progress = TrophyManager.vents_opened / 1000.0f;
 					break;
 			}
 
