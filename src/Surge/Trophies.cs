@@ -149,9 +149,7 @@ namespace Surge
 
 		public static bool Got_Trophy(int id)
 		{
-			bool rtn = TrophyManager.status[id];
-
-			return rtn;
+			return TrophyManager.status[id];
 		}
 
 		public static void Vent_Opened()
@@ -298,10 +296,8 @@ namespace Surge
 			if (sender is TrophyButton)
 			{
 				TrophyButton button = (TrophyButton)sender;
-				int i = button.trophy_id;
-
 				// The trophy id is passed as data; the detail menu unboxes it as an int.
-				this.Push_Screen(SurgeMenus.MENU_TROPHY_DETAIL, i);
+				this.Push_Screen(SurgeMenus.MENU_TROPHY_DETAIL, button.trophy_id);
 			}
 		}
 	}
