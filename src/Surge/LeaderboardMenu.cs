@@ -104,9 +104,8 @@ namespace Surge
 
             scores_container = new DisplayContainer();
 
-            score_displays = new List<LeaderBoardScoreDisplay>(10);
-            // Ten rows make one page, which must match ScoreManager.STRIDE.
-            for (int i = 0; i < 10; i++)
+            score_displays = new List<LeaderBoardScoreDisplay>(ScoreManager.STRIDE);
+            for (int i = 0; i < ScoreManager.STRIDE; i++)
             {
                 var display = new LeaderBoardScoreDisplay();
                 display.container.PositionX = Definitions.Width * 0.5f;
@@ -222,7 +221,7 @@ namespace Surge
                 if (ScoreManager.Got_Online_Score)
                 {
                     // Ranks start at 1, so rank 1..10 maps to page 0 and rank 23 maps to page 2.
-                    int page = (ScoreManager.Get_Online_Score().rank - 1) / 10;
+                    int page = (ScoreManager.Get_Online_Score().rank - 1) / ScoreManager.STRIDE;
                     current_page = page;
                     Check_Current_Page();
                 }

@@ -15,8 +15,8 @@ namespace Surge
         public static event EventHandler online_score_handler;
 
         /// <summary>
-        /// This is the page size for leaderboard requests and paging. HighscoreList.page_count and
-        /// LeaderboardMenu divide by a literal 10, so these values must stay equal.
+        /// This is the page size for leaderboard requests and paging, and the number of rows on a
+        /// LeaderboardMenu page.
         /// </summary>
         public const int STRIDE = 10;
         private const int LEVEL = 1;
@@ -378,7 +378,7 @@ namespace Surge
             /// <summary>
             /// This is a ceiling division. For example, 23 scores give 3 pages.
             /// </summary>
-            public int page_count { get { return (int)FMath.Ceiling(highscores.Count / 10.0f); } }
+            public int page_count { get { return (int)FMath.Ceiling(highscores.Count / (float)STRIDE); } }
 
             #endregion
 
