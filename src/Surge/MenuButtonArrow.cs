@@ -42,13 +42,13 @@ namespace Surge
 						this.arrow.Rotation = 0;
 						break;
 					case ArrowDirection.RIGHT:
-						this.arrow.Rotation = (float)FMath.PI;
+						this.arrow.Rotation = FMath.PI;
 						break;
 					case ArrowDirection.UP:
-						this.arrow.Rotation = (float)FMath.PI * 0.5f;
+						this.arrow.Rotation = FMath.PI * 0.5f;
 						break;
 					case ArrowDirection.DOWN:
-						this.arrow.Rotation = (float)FMath.PI * -0.5f;
+						this.arrow.Rotation = FMath.PI * -0.5f;
 						break;
 				}
 			}
