@@ -243,12 +243,12 @@ namespace Surge
 		
 		protected MenuButton Add_Button(string title, float scale)
 		{
-			return Create_Button(title, (int)(Definitions.Width * 0.5f), button_pos, scale);;
+			return Create_Button(title, (int)(Definitions.Width * 0.5f), button_pos, scale);
 		}
 
 		protected MenuButton Create_Button(string title, float unit_y, float scale)
 		{
-			return Create_Button(title, (int)(Definitions.Width * 0.5f), (int)(Definitions.Height * unit_y), scale);;
+			return Create_Button(title, (int)(Definitions.Width * 0.5f), (int)(Definitions.Height * unit_y), scale);
 		}
 		
 		protected MenuButton Create_Button(string title, int pos_x, int pos_y, float scale)
