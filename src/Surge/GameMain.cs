@@ -109,12 +109,12 @@ namespace Surge
 			// full brightness.
 			background.rgb_mult = 1f;
 			background.rgb_mult = 0.25f;
-			TextureInfo info_1 = TextureManager.Instance.Get_Texture_Info(TextureDefinitions.ID_SCREEN_GAME);
-			TextureInfo info_2 = TextureManager.Instance.Get_Texture_Info(TextureDefinitions.ID_SCREEN_NET);
+			TextureInfo game_info = TextureManager.Instance.Get_Texture_Info(TextureDefinitions.ID_SCREEN_GAME);
+			TextureInfo net_info = TextureManager.Instance.Get_Texture_Info(TextureDefinitions.ID_SCREEN_NET);
 			// If both widths are integer fields, this is integer division and the fraction is
 			// lost, e.g. 1196 over 512 gives 2 rather than 2.34.
-			float ratio_x = info_1.width / info_2.width;
-			float ratio_y = info_1.height / info_2.height;
+			float ratio_x = game_info.width / net_info.width;
+			float ratio_y = game_info.height / net_info.height;
 			background.Set_Mask_Ratio(ratio_x + 0.375f, ratio_y + 0.5f);
 			under_layer.main_container.Add_Child(background);
 			
