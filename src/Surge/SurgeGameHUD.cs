@@ -171,7 +171,7 @@ namespace Surge
 			warning_flash.SetVertexColour(2, 0x88FF0000);
 			warning_flash.SetVertexColour(3, 0x88FF0000);
 			
-			warning_flash.Render_Flags = 2u;
+			warning_flash.Render_Flags = RenderControl.RENDER_FLAG_OFF_SCREEN;
 			
 			// Create the pressure warning field
 			// > > > > > > > > > > > > > > > >
@@ -288,7 +288,7 @@ namespace Surge
 		    float combined_pres = (left_pres + right_pres) * 0.5f;
 		    int mapped_pres = (int)FMath.Round(JMath.Map(combined_pres, 0f, 1f, 0f, 100f));
 		    
-		    string colour_code = mapped_pres.ToString() + "%";
+		    string pressure_text = mapped_pres.ToString() + "%";
 		    
 		    pressure_unit = combined_pres;
 		    
