@@ -18,8 +18,8 @@ namespace Surge {
 		
 		public SurgeGridData								grid_data;
 		
-		private DisplayList									ui_display;
 		private DisplayList									game_display;
+		private DisplayList									ui_display;
 		
 		private BucketManager								buckets;
 		
@@ -88,8 +88,8 @@ namespace Surge {
 
 		public void Init ( DisplayList game_display_list, DisplayList ui_display_list, BucketManager bucket_manager ) {
 			
-			this.game_display = ui_display_list;
-			this.ui_display = game_display_list;
+			this.ui_display = ui_display_list;
+			this.game_display = game_display_list;
 			
 			game_display_list.main_container.touch_children_enabled = true;
 			ui_display_list.main_container.touch_children_enabled = true;
@@ -100,33 +100,33 @@ namespace Surge {
 			
 			Init_Dimensions();
 			
-			DisplayContainer left_container = new DisplayContainer ( true );
-			DisplayContainer right_container = new DisplayContainer ( false );
-			DisplayContainer left_vent_container = new DisplayContainer ( true );
-			DisplayContainer right_vent_container = new DisplayContainer ( false );
-			DisplayContainer test_container = new DisplayContainer ( false );
+			DisplayContainer vent_container = new DisplayContainer ( true );
+			DisplayContainer lightning_container = new DisplayContainer ( false );
+			DisplayContainer tile_container = new DisplayContainer ( true );
+			DisplayContainer icon_container = new DisplayContainer ( false );
+			DisplayContainer edge_container = new DisplayContainer ( false );
 			DisplayContainer swapper_container = new DisplayContainer ( false );
 			DisplayContainer emitter_container = new DisplayContainer ( false );
 			DisplayContainer effect_container = new DisplayContainer ( false );
 			DisplayContainer tutorial_container = new DisplayContainer ( false );
-			DisplayContainer tile_container = new DisplayContainer ( false );
+			DisplayContainer over_container = new DisplayContainer ( false );
 			DisplayContainer tut_container = new DisplayContainer ( false );
 			
-			ui_display.main_container.Add_Child ( swapper_container );
-			ui_display.main_container.Add_Child ( effect_container );
-			ui_display.main_container.Add_Child ( right_container );
-			ui_display.main_container.Add_Child ( left_container );
-			ui_display.main_container.Add_Child ( left_vent_container );
-			ui_display.main_container.Add_Child ( right_vent_container );
-			ui_display.main_container.Add_Child ( test_container );
-			ui_display.main_container.Add_Child ( emitter_container );
-			ui_display.main_container.Add_Child ( tutorial_container );
-			
+			game_display.main_container.Add_Child ( swapper_container );
+			game_display.main_container.Add_Child ( effect_container );
+			game_display.main_container.Add_Child ( lightning_container );
+			game_display.main_container.Add_Child ( vent_container );
 			game_display.main_container.Add_Child ( tile_container );
-			game_display.main_container.Add_Child ( tut_container );
+			game_display.main_container.Add_Child ( icon_container );
+			game_display.main_container.Add_Child ( edge_container );
+			game_display.main_container.Add_Child ( emitter_container );
+			game_display.main_container.Add_Child ( tutorial_container );
+			
+			ui_display.main_container.Add_Child ( over_container );
+			ui_display.main_container.Add_Child ( tut_container );
 			
 			particles = new ParticleManager();
-			particles.Init ( emitter_container, tile_container );
+			particles.Init ( emitter_container, over_container );
 			particles.Set_Triangles_Texture ( TextureDefinitions.ID_GAME_BLOCKS_LIT );
 			particles.Triangles.shatter_life = GameDefinitions.BLOCK_SHATTER_LIFE;
 			particles.Triangles.shatter_throw_max = GameDefinitions.BLOCK_SHATTER_THROW_MAX;
@@ -206,7 +206,7 @@ namespace Surge {
 			tile_animator.tiles_dropped_handler += Handle_Tiles_Dropped;
 			// The animator needs room for every side tile at once: 4 columns * 6 rows * 2 sides =
 			// 48.
-			tile_animator.Init ( side_size * rows * 2, test_container, bucket_manager );
+			tile_animator.Init ( side_size * rows * 2, edge_container, bucket_manager );
 						
 			left_side = new SurgeSide();
 			right_side = new SurgeSide();
@@ -227,7 +227,7 @@ namespace Surge {
 				
 			lightning = new LightningControl();
 			lightning.buckets = buckets;
-			lightning.Init ( right_container );
+			lightning.Init ( lightning_container );
 			
 			tile_dropper = new TileDropper();
 			tile_dropper.Init ( buckets, side_size, left_side, right_side );
@@ -237,11 +237,11 @@ namespace Surge {
 			
 			left_side.buckets = buckets;
 			right_side.buckets = buckets;
-			left_side.Init ( 0, rows, side_size, tile_size, left_container, left_vent_container, 
-								right_vent_container, test_container, left_positions, left_gauge_rect, 
+			left_side.Init ( SIDE_LEFT, rows, side_size, tile_size, vent_container, tile_container, 
+								icon_container, edge_container, left_positions, left_gauge_rect, 
 								scorer, particles, tile_animator );
-			right_side.Init ( 1, rows, side_size, tile_size, left_container, left_vent_container, 
-								right_vent_container, test_container, right_positions, right_gauge_rect, 
+			right_side.Init ( SIDE_RIGHT, rows, side_size, tile_size, vent_container, tile_container, 
+								icon_container, edge_container, right_positions, right_gauge_rect, 
 								scorer, particles, tile_animator );
 								
 			left_side.tile_change_handler += Side_Tile_Change_Handler;
@@ -321,7 +321,7 @@ namespace Surge {
 			particles.Remove_Triangle_Particles();
 			left_side.Wipe();
 			right_side.Wipe();
-			game_display.main_container.Remove_Child ( block_tut.container );
+			ui_display.main_container.Remove_Child ( block_tut.container );
 			
 			lightning.Clear_Lines();
 			drawing.Stop_All_Draws();
@@ -638,7 +638,7 @@ namespace Surge {
 				// area and only while a selection is in progress.
 				if ( touch.hit_on_touch == false ) {
 					
-					Vector2 local_pos = game_display.main_container.Get_Touch_Position_Local ( args.touch_id );
+					Vector2 local_pos = ui_display.main_container.Get_Touch_Position_Local ( args.touch_id );
 					if ( Is_In_Tile_Area ( local_pos ) ) {
 						if ( selection_touches.Count > 0 ) {
 							Stray_Touch ( args.touch_id );
@@ -1173,11 +1173,11 @@ namespace Surge {
 			
 			// The positions are written every frame, so the displays snap back to 0 once the shake
 			// ends.
-			ui_display.main_container.PositionX = x;
-			ui_display.main_container.PositionY = y;
-			
 			game_display.main_container.PositionX = x;
 			game_display.main_container.PositionY = y;
+			
+			ui_display.main_container.PositionX = x;
+			ui_display.main_container.PositionY = y;
 			
 		}
 		
@@ -1277,7 +1277,7 @@ namespace Surge {
 				
 				if ( block_tut.Need_To_Show ( report ) ) {
 					block_tut.Show_Tutorials ( report );
-					game_display.main_container.Add_Child ( block_tut.container );
+					ui_display.main_container.Add_Child ( block_tut.container );
 				}
 				else {
 					timer_on_anim = false;
@@ -1440,7 +1440,7 @@ namespace Surge {
 		
 		private void Handle_Block_Tut_Done( object sender, EventArgs e ) {
 			
-			game_display.main_container.Remove_Child ( block_tut.container );
+			ui_display.main_container.Remove_Child ( block_tut.container );
 			if ( timer_on_anim ) {
 				timer_on_anim = false;
 				timer.New_Round();
