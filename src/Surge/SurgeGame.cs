@@ -471,8 +471,7 @@ namespace Surge {
 			int column_width = (int)( play_area.Width / columns );
 			// Tiles are square, so the smaller of the row height and column width wins. For
 			// example, 100/6 = 16 against 120/11 = 10 gives 10.
-			int side = System.Math.Min ( row_height, column_width );
-			tile_size = side;
+			tile_size = System.Math.Min ( row_height, column_width );
 			block_size = SurgeTile.tile_size = tile_size;
 			// The row and column values are tile centres. The grid origin below steps back half a
 			// tile to reach the top-left corner.
@@ -589,17 +588,17 @@ namespace Surge {
 		
 		private void Tile_Touched ( object sender, TouchEventArgs args ) {
 			
-			SurgeTile touch = sender as SurgeTile;
+			SurgeTile tile = sender as SurgeTile;
 			
 			if ( args.touch_type == TouchEventType.TOUCH_DOWN || args.touch_type == TouchEventType.TOUCH_MOVE_OVER ) {
 				
-				Tile_Selected ( touch, args, true );
+				Tile_Selected ( tile, args, true );
 				
 			}
 			else
 			if ( args.touch_type == TouchEventType.TOUCH_UP ) { 
 			
-				if ( selected_tiles.Contains ( touch ) ) {
+				if ( selected_tiles.Contains ( tile ) ) {
 					
 					if ( args.touch_type == TouchEventType.TOUCH_UP ) Selection_Touch_Up ( args.touch_id );
 				}
@@ -612,16 +611,16 @@ namespace Surge {
 				// A selecting finger that leaves an available tile starts a line from it. If the
 				// tile was not selected, the finger becomes a stray so a later line crossing can
 				// pick it up.
-				if ( selection_touches.Contains ( args.touch_id ) && touch.available ) {
+				if ( selection_touches.Contains ( args.touch_id ) && tile.available ) {
 					
-					drawing.Start_Draw ( TouchManager.Instance.Get_Touch ( args.touch_id ), touch );
-					if ( !touch.selected ) Stray_Touch ( args.touch_id );
+					drawing.Start_Draw ( TouchManager.Instance.Get_Touch ( args.touch_id ), tile );
+					if ( !tile.selected ) Stray_Touch ( args.touch_id );
 
 				}
 				else {
 					// A touch leaving a tile outside the selection cancels any delayed touch
 					// queued for that tile.
-					if ( Got_Delayed_Touch ( touch ) ) Remove_Delayed_Touch ( touch );
+					if ( Got_Delayed_Touch ( tile ) ) Remove_Delayed_Touch ( tile );
 					System.Console.WriteLine ( "out, ignore" );
 				}
 
@@ -703,9 +702,9 @@ namespace Surge {
 							
 							start = drawing.Info_For_Line ( args.touch_id ).start_tile;
 							
-							bool need_to_select_line_start = ( start == null ) ? true : false;
+							bool need_to_select_line_start = start == null;
 							if ( start != null ) {
-								need_to_select_line_start = start.selected ? true : false;
+								need_to_select_line_start = start.selected;
 								if ( tile.selected ) {
 									Select_Tile ( start );
 								}
@@ -832,7 +831,7 @@ namespace Surge {
 				tile.emitter.Emit_String( selected_tiles.Count.ToString(), false, -1, false, white, null, null, true, uint.MaxValue, -1 );
 				tile.emitter.text_velocity_y = vy;
 				
-				float pitch = JMath.Clamp ( JMath.Map ( (float)selected_tiles.Count, 1, 6, 1, 2 ), 1, 2 );
+				float pitch = JMath.Clamp ( JMath.Map ( selected_tiles.Count, 1, 6, 1, 2 ), 1, 2 );
 				int id = SoundDefinitions.ID_CONNECTION;
 				if ( tile.type == TileType.NORMAL ) {
 					if ( vent_report[tile.colour_id] == 1 ) id = SoundDefinitions.ID_CONNECTION_SUPER;
@@ -1346,9 +1345,7 @@ namespace Surge {
 			
 			star_selector.End_Selection();
 			
-			int id = star_selector.selected_id;
-			
-			tile_dropper.Set_Star_Block ( id );		
+			tile_dropper.Set_Star_Block ( star_selector.selected_id );		
 			tile_dropper.Drop_Tiles ( 0, true );		
 
 		}
