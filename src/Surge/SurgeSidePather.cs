@@ -70,7 +70,7 @@ namespace Surge
 			// setup loop
 			for (ri = 0; ri < rows; ri++)
 			{
-				Check_Tile(ri, end_column, left_side ? 3 : 2);
+				Check_Tile(ri, end_column, left_side ? SurgeTile.EDGE_RIGHT : SurgeTile.EDGE_LEFT);
 			}
 			
 			int row;
@@ -91,20 +91,20 @@ namespace Surge
 				// check neighbours
 				if (row > 0)
 				{
-					Check_Tile(row - 1, column, 1);
+					Check_Tile(row - 1, column, SurgeTile.EDGE_BOTTOM);
 				}
 				if (row < rows - 1)
 				{
-					Check_Tile(row + 1, column, 0);
+					Check_Tile(row + 1, column, SurgeTile.EDGE_TOP);
 				}
 				// Horizontal edge numbers swap between sides, so left and right stay mirrored.
 				if (column > 0)
 				{
-					Check_Tile(row, column - 1, left_side ? 3 : 2);
+					Check_Tile(row, column - 1, left_side ? SurgeTile.EDGE_RIGHT : SurgeTile.EDGE_LEFT);
 				}
 				if (column < columns - 1)
 				{
-					Check_Tile(row, column + 1, left_side ? 2 : 3);
+					Check_Tile(row, column + 1, left_side ? SurgeTile.EDGE_LEFT : SurgeTile.EDGE_RIGHT);
 				}
 
 				// loopy
@@ -118,15 +118,15 @@ namespace Surge
 				{
 					if (tiles[ri, ci] != null)
 					{
-						SurgeSidePathTile pt = paths[ri, ci];
-						SurgeTile t = tiles[ri, ci];
-						tiles[ri, ci].available = pt.is_routed;
+						SurgeSidePathTile path = paths[ri, ci];
+						SurgeTile tile = tiles[ri, ci];
+						tiles[ri, ci].available = path.is_routed;
 						if (tiles[ri, ci].selectable)
 						{
-							Set_Tile_Edge_Available(0, pt.top_routed, t);
-							Set_Tile_Edge_Available(2, pt.left_routed, t);
-							Set_Tile_Edge_Available(3, pt.right_routed, t);
-							Set_Tile_Edge_Available(1, pt.bottom_routed, t);
+							Set_Tile_Edge_Available(SurgeTile.EDGE_TOP, path.top_routed, tile);
+							Set_Tile_Edge_Available(SurgeTile.EDGE_LEFT, path.left_routed, tile);
+							Set_Tile_Edge_Available(SurgeTile.EDGE_RIGHT, path.right_routed, tile);
+							Set_Tile_Edge_Available(SurgeTile.EDGE_BOTTOM, path.bottom_routed, tile);
 						}
 
 						// Colour ids at or above COLOUR_COUNT are counted under colour 0; report
@@ -152,19 +152,19 @@ namespace Surge
 				buckets.quad_textures.Pool(tile.Set_Edge_Unavailable(edge));
 		}
 
-		private void Check_Tile(int r, int c, int side)
+		private void Check_Tile(int r, int c, int edge)
 		{
 			if (paths[r, c].is_occupied)
 			{
 				paths[r, c].is_routed = true;
 
-				if (side == 0)
+				if (edge == SurgeTile.EDGE_TOP)
 					paths[r, c].top_routed = true;
-				else if (side == 1)
+				else if (edge == SurgeTile.EDGE_BOTTOM)
 					paths[r, c].bottom_routed = true;
-				else if (side == 2)
+				else if (edge == SurgeTile.EDGE_LEFT)
 					paths[r, c].left_routed = true;
-				else if (side == 3)
+				else if (edge == SurgeTile.EDGE_RIGHT)
 					paths[r, c].right_routed = true;
 			}
 			else
