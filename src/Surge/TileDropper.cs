@@ -66,8 +66,8 @@ namespace Surge
 
 		public void Drop_Tile(int side, int column, TileType type)
 		{
-			int c = JMath.RandomI(GameDefinitions.COLOUR_COUNT);
-			Drop_Tile(side, column, c, type);
+			int colour = JMath.RandomI(GameDefinitions.COLOUR_COUNT);
+			Drop_Tile(side, column, colour, type);
 		}
 		
 		public void Drop_Columns()
@@ -83,7 +83,7 @@ namespace Surge
 
 		public void Drop_Tile(int side, int column, int colour, TileType type)
 		{
-			if (side == 0)
+			if (side == SurgeSide.SIDE_LEFT)
 				left.Drop_Tile_In_Column(column, colour, type);
 			else
 				right.Drop_Tile_In_Column(column, colour, type);
@@ -129,16 +129,16 @@ namespace Surge
 						break;
 					}
 					
-					int it = JMath.RandomI(column_list.Count);
-					int	ct = JMath.RandomI(GameDefinitions.COLOUR_COUNT);
+					int column_index = JMath.RandomI(column_list.Count);
+					int	colour = JMath.RandomI(GameDefinitions.COLOUR_COUNT);
 
 					// star block
 					if (star_id >= 0 && JMath.Random() < GameDefinitions.STAR_BLOCK_CERTAINTY)
 					{
-						ct = star_id;
+						colour = star_id;
 					}
 
-					Drop_Tile_Into_Column_List(ct, it);
+					Drop_Tile_Into_Column_List(colour, column_index);
 				}
 			}
 		}
@@ -151,7 +151,7 @@ namespace Surge
 		private void Drop_Tile_Into_Column_List(int colour, int column_to_drop, TileType type = TileType.NORMAL)
 		{
 			bool removed = false;
-			if (column_list[column_to_drop].side == 0)
+			if (column_list[column_to_drop].side == SurgeSide.SIDE_LEFT)
 			{
 				left.Drop_Tile_In_Column(column_list[column_to_drop].column, colour, type);
 				removed = !left.Column_Top_Is_Empty(column_list[column_to_drop].column);
@@ -180,14 +180,14 @@ namespace Surge
 
 				if (left.Column_Top_Is_Empty(c))
 				{
-					newCol.side = 0;
+					newCol.side = SurgeSide.SIDE_LEFT;
 					newCol.column = c;
 					column_list.Add(newCol);
 				}
 
 				if (right.Column_Top_Is_Empty(c))
 				{
-					newCol.side = 1;
+					newCol.side = SurgeSide.SIDE_RIGHT;
 					newCol.column = c;
 					column_list.Add(newCol);
 				}
