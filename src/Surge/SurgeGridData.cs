@@ -11,11 +11,11 @@ namespace Surge
 		/// of 20.
 		/// </summary>
 		public float grid_point_spacing_x { get {
-				return (float)(grid_square_width / 5);
+				return grid_square_width / 5;
 			}
 		}
 		public float grid_point_spacing_y { get {
-				return (float)(grid_square_height / 5);
+				return grid_square_height / 5;
 			}
 		}
 

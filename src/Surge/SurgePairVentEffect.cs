@@ -95,7 +95,7 @@ namespace Surge
 
 			QuadSimple disp = new QuadSimple();
 			// The colour table holds RGB only; adding 0xFF000000 gives full alpha.
-			disp.Set_Colour((uint)(0xFF000000 + GameDefinitions.COLOURS[colour_id]));
+			disp.Set_Colour(0xFF000000 + GameDefinitions.COLOURS[colour_id]);
 
 			disp.PositionX = effect_rect.X + effect_rect.Width * 0.5f;
 			disp.PositionY = effect_rect.Y + effect_rect.Height * 0.5f;
@@ -109,7 +109,7 @@ namespace Surge
 			this.disp = disp;
 
 			this.white_disp = new QuadSimple();
-			this.white_disp.Set_Colour((uint)0x99FFFFFF);
+			this.white_disp.Set_Colour(0x99FFFFFF);
 
 			this.white_disp.PositionX = effect_rect.X + effect_rect.Width * 0.5f;
 			this.white_disp.PositionY = effect_rect.Y + effect_rect.Height * 0.5f;

@@ -140,7 +140,7 @@ public class SurgeScorer // class that determines actual surge score
 				frozen_tick_acc += Time.game_delta;
 				// The first 0.8 seconds hold at zero, a pause before the count-up; the unit then
 				// runs 0 to 1 over SCORE_FREEZE_TICK_TIME.
-				frozen_tick_unit = (float)(frozen_tick_acc - 0.8f)/GameDefinitions.SCORE_FREEZE_TICK_TIME;
+				frozen_tick_unit = (frozen_tick_acc - 0.8f)/GameDefinitions.SCORE_FREEZE_TICK_TIME;
 				frozen_tick_unit = FMath.Max(0, frozen_tick_unit);
 				
 				// Past 1 the round panel fades, and the freeze ends at 1.2, giving a short tail
@@ -157,13 +157,13 @@ public class SurgeScorer // class that determines actual surge score
 					// down to zero, so the two move together.
 					int score_disp = (int)JMath.Map(frozen_tick_unit, 0, 1, freeze_score, score);
 					int round_disp = (int)JMath.Map(frozen_tick_unit, 0, 1, freeze_display_score, 0);
-					display.Set_Score((int)score_disp);
+					display.Set_Score(score_disp);
 					if (beaten_score) {
-						target.Set_Score((int)score_disp);
+						target.Set_Score(score_disp);
 					}
 					if (frozen_tick_unit > 0) SoundManager.Play_Sound(SoundDefinitions.ID_POINTS_TICK, 0.6f, 1f, 40L, true);
 
-					freeze_display.Set_Score((int)round_disp);
+					freeze_display.Set_Score(round_disp);
 				}
 			} else {
 				// static

@@ -739,7 +739,7 @@ namespace Surge {
 
 					SoundManager.Play_Sound(sound_id, 50);
 
-					particles.Shatter_Box(tile.PositionX, tile.PositionY, (float)SurgeTile.tile_size, (float)SurgeTile.tile_size, tile.Get_Frame());
+					particles.Shatter_Box(tile.PositionX, tile.PositionY, SurgeTile.tile_size, SurgeTile.tile_size, tile.Get_Frame());
 				}
 
 				args.tile.Remove();

@@ -97,10 +97,10 @@ namespace Surge
 				warning_quad.SetWidth (-Definitions.Width * 0.5f);
 			}
 			
-			warning_quad.SetVertexColour (0, (uint)0x22FF0000);
-			warning_quad.SetVertexColour (1, (uint)16711680); // red is ARGB
-			warning_quad.SetVertexColour (2, (uint)16711680); // red is ARGB
-			warning_quad.SetVertexColour (3, (uint)0x88FF0000);
+			warning_quad.SetVertexColour (0, 0x22FF0000);
+			warning_quad.SetVertexColour (1, 16711680); // red is ARGB
+			warning_quad.SetVertexColour (2, 16711680); // red is ARGB
+			warning_quad.SetVertexColour (3, 0x88FF0000);
 
 			if (side_id == 1) {
 				// A mirrored side flips both the back and the bar so they fill from the outer

@@ -55,7 +55,7 @@ namespace Surge
 			buckets = bucket_manager;
 			
 			// Indices are pushed in reverse so that Pop hands out slot 0 first.
-			for (int i = (int)max_animations - 1; i >= 0; i--) {
+			for (int i = max_animations - 1; i >= 0; i--) {
 				anim_indices.Push(i);
 			}
 		}
@@ -158,7 +158,7 @@ namespace Surge
 			// Only slots that were active go back on the stack, so resetting twice does not push
 			// duplicate indices.
 			if (anim_data_list [i].active) {
-				anim_indices.Push ((int)i);
+				anim_indices.Push (i);
 			}
 			
 			anim_data_list [i].active = false;
@@ -232,8 +232,7 @@ namespace Surge
 					if (!anim_data_list [i].done) {
 						// Elapsed time minus the delay is negative while the tile is still
 						// waiting, which keeps it unfinished.
-						float gt = (float)(Time.Get_Game_Timer () - anim_data_list [i].start_time);
-						float time = gt - anim_data_list [i].delay;
+						float time = Time.Get_Game_Timer () - anim_data_list [i].start_time - anim_data_list [i].delay;
 						float unit = time / anim_data_list [i].time;
 						
 						if (unit >= 0) {

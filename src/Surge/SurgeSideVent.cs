@@ -217,14 +217,14 @@ namespace Surge {
 			float vent_scale = vent_height / TextureManager.Instance.Get_Texture_Info(quad.Texture).frame_height;
 			float rel_scale = vent_height / TextureManager.Instance.Get_Texture_Info(release_anim.Texture).frame_height;
 			
-			quad.SetWidth((float)TextureManager.Instance.Get_Texture_Info(quad.Texture).frame_width * vent_scale);
+			quad.SetWidth(TextureManager.Instance.Get_Texture_Info(quad.Texture).frame_width * vent_scale);
 			quad.SetHeight(vent_height);
 			
 			// The touch area is square, vent_height on each side, whatever the art's width.
 			touch_quad.SetWidth(vent_height);
 			touch_quad.SetHeight(vent_height);
 			
-			release_anim.SetWidth((float)TextureManager.Instance.Get_Texture_Info(release_anim.Texture).frame_width * rel_scale);
+			release_anim.SetWidth(TextureManager.Instance.Get_Texture_Info(release_anim.Texture).frame_width * rel_scale);
 			release_anim.SetHeight(vent_height);
 			
 			Update_Vent_Colour();

@@ -219,7 +219,7 @@ namespace Surge {
                     // The frenzy icon's frames are a different size from the block frames. Scaling
                     // tile_size by the ratio of frame widths keeps texels the same size as the
                     // block. For example, frame widths of 96 and 64 with tile_size 60 give 90.
-                    float scale = tile_size * ((float)TextureManager.Instance.Get_Texture_Info(TextureDefinitions.ID_GAME_BLOCK_ICON_FRENZY).frame_width / (float)TextureManager.Instance.Get_Texture_Info(TextureDefinitions.ID_GAME_BLOCKS).frame_width);
+                    float scale = tile_size * ((float)TextureManager.Instance.Get_Texture_Info(TextureDefinitions.ID_GAME_BLOCK_ICON_FRENZY).frame_width / TextureManager.Instance.Get_Texture_Info(TextureDefinitions.ID_GAME_BLOCKS).frame_width);
                     display_frenzy_icon.SetWidth(scale);
                     display_frenzy_icon.SetHeight(scale);
                     // Starts hidden. Update_Type makes it visible only for the FRENZY type,
@@ -247,7 +247,6 @@ namespace Surge {
                     selection_anim.Texture = TextureDefinitions.ID_GAME_BLOCK_ELECTRIC;
                     selection_anim.touch_enabled = false;
 
-                    float scale = tile_size * ((float)TextureManager.Instance.Get_Texture_Info(TextureDefinitions.ID_GAME_BLOCK_ICON_FRENZY).frame_width / (float)TextureManager.Instance.Get_Texture_Info(TextureDefinitions.ID_GAME_BLOCKS).frame_width);
                     selection_anim.SetWidth(tile_size);
                     selection_anim.SetHeight(tile_size);
                     // Setting the animation does not attach it. Selection adds it to
