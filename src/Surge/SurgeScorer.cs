@@ -283,7 +283,7 @@ public class SurgeScorer // class that determines actual surge score
 		
 		if (colour_id >= 0 && colour_id < GameDefinitions.COLOUR_COUNT) previous_score_colour = GameDefinitions.COLOURS[colour_id];
 		
-		float sc = 0;
+		float chain_points = 0;
 		// With include_increment, each tile is worth count times its base, so the clear grows with
 		// the square of its size. Five plain tiles give 5 x 5 x POINTS_PER_TILE. Without it, each
 		// tile earns its base once.
@@ -294,7 +294,7 @@ public class SurgeScorer // class that determines actual surge score
 		// add points
 		for (int i = 0; i < tiles.Count; i++) {
 			tiles[i].awarded_points = (tiles[i].Starred ? GameDefinitions.POINTS_PER_STAR_TILE : GameDefinitions.POINTS_PER_TILE) * increment;
-			sc += tiles[i].awarded_points;
+			chain_points += tiles[i].awarded_points;
 			if (!tiles[i].Starred) all_star = false; else mixed_star = true;
 		}
 		
@@ -306,7 +306,7 @@ public class SurgeScorer // class that determines actual surge score
 			// The vent multiplier is applied once per colour, before the tile multipliers stack on
 			// it.
 			vent_multiplier = id_multipliers[vent_report[colour_id]];
-			sc *= id_multipliers[vent_report[colour_id]];
+			chain_points *= id_multipliers[vent_report[colour_id]];
 		}
 		
 		for (int i = 0; i < tiles.Count; i++) {
@@ -314,11 +314,11 @@ public class SurgeScorer // class that determines actual surge score
 			if (tiles[i].frenzy) {
 			} else if (tiles[i].type == TileType.X2) {
 				// Multipliers compound. Two X3 tiles give 9x, which meets the trophy check below.
-				sc *= 2;
+				chain_points *= 2;
 				vent_multiplier *= 2;
 				multiplier *= 2;
 			} else if (tiles[i].type == TileType.X3) {
-				sc *= 3;
+				chain_points *= 3;
 				vent_multiplier *= 3;
 				multiplier *= 3;
 			}
@@ -332,7 +332,7 @@ public class SurgeScorer // class that determines actual surge score
 		for (int i = 0; i < tiles.Count; i++) {
 			tiles[i].emitter.Remove_Text_Particles();
 			// Each tile shows its own points times the vent and tile multipliers, so the figures
-			// can add up to more than sc only when several tiles are shown.
+			// can add up to more than chain_points only when several tiles are shown.
 			tiles[i].emitter.Emit_String(
 				(tiles[i].awarded_points * vent_multiplier).ToString(), false, true);
 		}
@@ -341,10 +341,10 @@ public class SurgeScorer // class that determines actual surge score
 		prev_tile_score = score;
 		
 		// do score
-		Add_Points(sc);
+		Add_Points(chain_points);
 		
 		// send messages for whatever was the most interesting
-		previous_score = (int)sc;
+		previous_score = (int)chain_points;
 		// Without the increment, the stored count is forced to 1, so that clear sends none of the
 		// multi-tile messages.
 		previous_score_tile_count = include_increment ? count : 1;
@@ -373,18 +373,18 @@ public class SurgeScorer // class that determines actual surge score
 				if (score > score_to_beat) {
 					// A zero target marks the best as beaten, but with no popup.
 					if (score_to_beat > 0) {
-						PopupInfo pi = new PopupInfo();
-						pi.type = PopupType.POPUP_HIGHSCORE;
-						pi.message = "#NEW_BEST_SCORE#";
+						PopupInfo popup = new PopupInfo();
+						popup.type = PopupType.POPUP_HIGHSCORE;
+						popup.message = "#NEW_BEST_SCORE#";
 						if (got_highscore) {
 							// When the online target is the player's own score, the generic
 							// new-best message is kept.
 							if (!target_highscore.isPlayer) {
-								pi.message = String.Format("#YOU_BEAT# {0}", target_highscore.name);
+								popup.message = String.Format("#YOU_BEAT# {0}", target_highscore.name);
 							}
 						}
 						
-						PopupManager.Show_Popup(pi);
+						PopupManager.Show_Popup(popup);
 					}
 					
 					beaten_score = true;

@@ -78,12 +78,12 @@ namespace Surge {
 			vents = new SurgeSideVent[rows];
 			for ( int i=0; i<rows; ++i ) {
 				vents[i] = new SurgeSideVent();
-				Vector2 vp = tile_positions[i,0].Xy;
+				Vector2 vent_position = tile_positions[i,0].Xy;
 				// Vents sit on the gauge edge that faces the board: the right edge for the left
 				// side, the left edge for the right side.
-				if ( side == SIDE_LEFT ) vp.X = gauge_rect.X + gauge_rect.Width;
-				else vp.X = gauge_rect.X;
-				vents[i].Init(side, i, tile_size, vent_container, edge_container, vp );
+				if ( side == SIDE_LEFT ) vent_position.X = gauge_rect.X + gauge_rect.Width;
+				else vent_position.X = gauge_rect.X;
+				vents[i].Init(side, i, tile_size, vent_container, edge_container, vent_position );
 				vents[i].change_handler += Handle_Vent_Change;
 
 				particles.Add_Emitter(vents[i].emitter);
@@ -248,9 +248,9 @@ namespace Surge {
 						// Delay grows toward the top row and across columns, so the bottom row
 						// lands first. Example with 5 rows and 6 columns: row 4, column 2 waits
 						// (1*6 + 2) * 0.03 = 0.24.
-						float d = (rows-i) * columns * 0.03f + j * 0.03f;
-						if ( star ) Create_Tile(i, j, true, star_block, d);
-						else Create_Tile(i, j, true, d);
+						float delay = (rows-i) * columns * 0.03f + j * 0.03f;
+						if ( star ) Create_Tile(i, j, true, star_block, delay);
+						else Create_Tile(i, j, true, delay);
 					}
 				}
 			}
@@ -260,17 +260,17 @@ namespace Surge {
 
 		public Dictionary<TileType, bool> Get_Type_Report()
 		{
-			Dictionary<TileType, bool> col = new Dictionary<TileType, bool>();
+			Dictionary<TileType, bool> types = new Dictionary<TileType, bool>();
 			for ( int i=0; i<rows; ++i ) {
 				for ( int j=0; j<columns; ++j ) {
 					if ( tiles[i,j] != null ) {
-						if ( !col.ContainsKey(tiles[i,j].type) ) {
-							col.Add(tiles[i,j].type, true);
+						if ( !types.ContainsKey(tiles[i,j].type) ) {
+							types.Add(tiles[i,j].type, true);
 						}
 					}
 				}
 			}
-			return col;
+			return types;
 		}
 
 		public SurgeTile Create_Tile(int row, int column, bool animate, int colour_id, float anim_delay=0f) {
@@ -543,14 +543,14 @@ namespace Surge {
 					break;
 				}
 			}
-			SurgeTile t = Get_Tile(type, colour_id);
-			InsertTile(t, target, column);
-			float x = t.PositionX;
-			float y = t.PositionY;
+			SurgeTile tile = Get_Tile(type, colour_id);
+			InsertTile(tile, target, column);
+			float x = tile.PositionX;
+			float y = tile.PositionY;
 			// Start position is reset above the board so the animation drops it from the top into
 			// place.
-			t.PositionY = -100;
-			tile_move_handler(this, new SideTileMovedArgs(t, x, y, 0f));
+			tile.PositionY = -100;
+			tile_move_handler(this, new SideTileMovedArgs(tile, x, y, 0f));
 
 			Check_Availability();
 			Check_Vents(true);
