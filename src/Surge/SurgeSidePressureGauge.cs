@@ -180,8 +180,7 @@ namespace Surge
 			
 			if (cleared) mod *= GameDefinitions.CLEARED_TIME_MULTIPLIER;
 
-			float add_amount = _pressure_rate;
-			float add = add_amount * mod;
+			float add = _pressure_rate * mod;
 		
 			float release = 0;
 			

@@ -104,19 +104,19 @@ namespace Surge {
 		/// GameDefinitions.COLOURS, so it must lie within that array.
 		/// </summary>
 		public void Init(int side_id, int vent_id, float vent_height, DisplayContainer display_container, DisplayContainer touch_container, 
-		                 Vector2 tile_position){
+		                 Vector2 vent_position){
 			
 			side = side_id;
 			id = vent_id;
-			position = tile_position;
+			position = vent_position;
 			
 			container = display_container;
 			
 			//Vent Backing
 			this.quad = new QuadTexture();
 			this.quad.autosize_on_texture_set = false;
-			this.quad.PositionX = tile_position.X;
-			this.quad.PositionY = tile_position.Y;
+			this.quad.PositionX = vent_position.X;
+			this.quad.PositionY = vent_position.Y;
 			
 			this.quad.Texture = TextureDefinitions.ID_VENT_EMPTY;
 			
@@ -125,28 +125,28 @@ namespace Surge {
 			this.release_anim.autosize_on_texture_set = false;
 			this.release_anim.Set_Playback_Rate(1.0f);//anim rate
 			
-			this.release_anim.PositionX = tile_position.X;
-			this.release_anim.PositionY = tile_position.Y;
+			this.release_anim.PositionX = vent_position.X;
+			this.release_anim.PositionY = vent_position.Y;
 			
 			release_anim.Texture = TextureDefinitions.ID_VENT_RELEASE;
 			release_anim.Render_Flags |= (uint)RenderFlags.PER_VERTEX_COLOUR_DISABLED;
 			
 			//Particle Emitter
 			ParticleEmitterZoneSquare zone = new ParticleEmitterZoneSquare();
-			zone.centre_x = tile_position.X;
-			zone.centre_y = tile_position.Y;
+			zone.centre_x = vent_position.X;
+			zone.centre_y = vent_position.Y;
 			// The emission area's height is 70% of the vent's height, e.g. 128 becomes 89.6.
 			zone.height = vent_height * 0.7f;
 			
 			//Tutorial arrow
 			tut_arrow = new SurgeTutorialArrow();
-			tut_arrow.position_y = tile_position.Y;
+			tut_arrow.position_y = vent_position.Y;
 			if (side_id == 0) {
-				tut_arrow.position_x = tile_position.X + GameDefinitions.VENT_ARROW_INSET;
+				tut_arrow.position_x = vent_position.X + GameDefinitions.VENT_ARROW_INSET;
 				tut_arrow.angle = 90.0f;
 			}
 			else {
-				tut_arrow.position_x = tile_position.X - GameDefinitions.VENT_ARROW_INSET;
+				tut_arrow.position_x = vent_position.X - GameDefinitions.VENT_ARROW_INSET;
 				tut_arrow.angle = 270.0f;
 			}
 			
@@ -186,8 +186,8 @@ namespace Surge {
 			touch_quad.touch_enabled = true;
 			touch_quad.touch_handler += Handle_Vent_Touch;
 			
-			touch_quad.PositionX = tile_position.X;
-			touch_quad.PositionY = tile_position.Y;
+			touch_quad.PositionX = vent_position.X;
+			touch_quad.PositionY = vent_position.Y;
 			
 			if(side == 0) {
 				quad.AlignH = QuadAlign.Left;

@@ -124,9 +124,9 @@ namespace Surge
 			this.current_report = report;
 		}
 
-		private void Update_Status(int[] report)
+		private void Update_Status(int[] status)
 		{
-			this.current_status = report;
+			this.current_status = status;
 		}
 	}
 }
