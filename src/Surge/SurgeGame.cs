@@ -18,8 +18,8 @@ namespace Surge {
 		
 		public SurgeGridData								grid_data;
 		
-		private DisplayList									ui_display;
 		private DisplayList									game_display;
+		private DisplayList									ui_display;
 		
 		private BucketManager								buckets;
 		
@@ -88,8 +88,8 @@ namespace Surge {
 
 		public void Init ( DisplayList game_display_list, DisplayList ui_display_list, BucketManager bucket_manager ) {
 			
-			this.game_display = ui_display_list;
-			this.ui_display = game_display_list;
+			this.ui_display = ui_display_list;
+			this.game_display = game_display_list;
 			
 			game_display_list.main_container.touch_children_enabled = true;
 			ui_display_list.main_container.touch_children_enabled = true;
@@ -100,33 +100,33 @@ namespace Surge {
 			
 			Init_Dimensions();
 			
-			DisplayContainer left_container = new DisplayContainer ( true );
-			DisplayContainer right_container = new DisplayContainer ( false );
-			DisplayContainer left_vent_container = new DisplayContainer ( true );
-			DisplayContainer right_vent_container = new DisplayContainer ( false );
-			DisplayContainer test_container = new DisplayContainer ( false );
+			DisplayContainer vent_container = new DisplayContainer ( true );
+			DisplayContainer lightning_container = new DisplayContainer ( false );
+			DisplayContainer tile_container = new DisplayContainer ( true );
+			DisplayContainer icon_container = new DisplayContainer ( false );
+			DisplayContainer edge_container = new DisplayContainer ( false );
 			DisplayContainer swapper_container = new DisplayContainer ( false );
 			DisplayContainer emitter_container = new DisplayContainer ( false );
 			DisplayContainer effect_container = new DisplayContainer ( false );
 			DisplayContainer tutorial_container = new DisplayContainer ( false );
-			DisplayContainer tile_container = new DisplayContainer ( false );
+			DisplayContainer over_container = new DisplayContainer ( false );
 			DisplayContainer tut_container = new DisplayContainer ( false );
 			
-			ui_display.main_container.Add_Child ( swapper_container );
-			ui_display.main_container.Add_Child ( effect_container );
-			ui_display.main_container.Add_Child ( right_container );
-			ui_display.main_container.Add_Child ( left_container );
-			ui_display.main_container.Add_Child ( left_vent_container );
-			ui_display.main_container.Add_Child ( right_vent_container );
-			ui_display.main_container.Add_Child ( test_container );
-			ui_display.main_container.Add_Child ( emitter_container );
-			ui_display.main_container.Add_Child ( tutorial_container );
-			
+			game_display.main_container.Add_Child ( swapper_container );
+			game_display.main_container.Add_Child ( effect_container );
+			game_display.main_container.Add_Child ( lightning_container );
+			game_display.main_container.Add_Child ( vent_container );
 			game_display.main_container.Add_Child ( tile_container );
-			game_display.main_container.Add_Child ( tut_container );
+			game_display.main_container.Add_Child ( icon_container );
+			game_display.main_container.Add_Child ( edge_container );
+			game_display.main_container.Add_Child ( emitter_container );
+			game_display.main_container.Add_Child ( tutorial_container );
+			
+			ui_display.main_container.Add_Child ( over_container );
+			ui_display.main_container.Add_Child ( tut_container );
 			
 			particles = new ParticleManager();
-			particles.Init ( emitter_container, tile_container );
+			particles.Init ( emitter_container, over_container );
 			particles.Set_Triangles_Texture ( TextureDefinitions.ID_GAME_BLOCKS_LIT );
 			particles.Triangles.shatter_life = GameDefinitions.BLOCK_SHATTER_LIFE;
 			particles.Triangles.shatter_throw_max = GameDefinitions.BLOCK_SHATTER_THROW_MAX;
@@ -206,7 +206,7 @@ namespace Surge {
 			tile_animator.tiles_dropped_handler += Handle_Tiles_Dropped;
 			// The animator needs room for every side tile at once: 4 columns * 6 rows * 2 sides =
 			// 48.
-			tile_animator.Init ( side_size * rows * 2, test_container, bucket_manager );
+			tile_animator.Init ( side_size * rows * 2, edge_container, bucket_manager );
 						
 			left_side = new SurgeSide();
 			right_side = new SurgeSide();
@@ -227,7 +227,7 @@ namespace Surge {
 				
 			lightning = new LightningControl();
 			lightning.buckets = buckets;
-			lightning.Init ( right_container );
+			lightning.Init ( lightning_container );
 			
 			tile_dropper = new TileDropper();
 			tile_dropper.Init ( buckets, side_size, left_side, right_side );
@@ -237,11 +237,11 @@ namespace Surge {
 			
 			left_side.buckets = buckets;
 			right_side.buckets = buckets;
-			left_side.Init ( 0, rows, side_size, tile_size, left_container, left_vent_container, 
-								right_vent_container, test_container, left_positions, left_gauge_rect, 
+			left_side.Init ( SIDE_LEFT, rows, side_size, tile_size, vent_container, tile_container, 
+								icon_container, edge_container, left_positions, left_gauge_rect, 
 								scorer, particles, tile_animator );
-			right_side.Init ( 1, rows, side_size, tile_size, left_container, left_vent_container, 
-								right_vent_container, test_container, right_positions, right_gauge_rect, 
+			right_side.Init ( SIDE_RIGHT, rows, side_size, tile_size, vent_container, tile_container, 
+								icon_container, edge_container, right_positions, right_gauge_rect, 
 								scorer, particles, tile_animator );
 								
 			left_side.tile_change_handler += Side_Tile_Change_Handler;
@@ -321,7 +321,7 @@ namespace Surge {
 			particles.Remove_Triangle_Particles();
 			left_side.Wipe();
 			right_side.Wipe();
-			game_display.main_container.Remove_Child ( block_tut.container );
+			ui_display.main_container.Remove_Child ( block_tut.container );
 			
 			lightning.Clear_Lines();
 			drawing.Stop_All_Draws();
@@ -471,8 +471,7 @@ namespace Surge {
 			int column_width = (int)( play_area.Width / columns );
 			// Tiles are square, so the smaller of the row height and column width wins. For
 			// example, 100/6 = 16 against 120/11 = 10 gives 10.
-			int side = System.Math.Min ( row_height, column_width );
-			tile_size = side;
+			tile_size = System.Math.Min ( row_height, column_width );
 			block_size = SurgeTile.tile_size = tile_size;
 			// The row and column values are tile centres. The grid origin below steps back half a
 			// tile to reach the top-left corner.
@@ -589,17 +588,17 @@ namespace Surge {
 		
 		private void Tile_Touched ( object sender, TouchEventArgs args ) {
 			
-			SurgeTile touch = sender as SurgeTile;
+			SurgeTile tile = sender as SurgeTile;
 			
 			if ( args.touch_type == TouchEventType.TOUCH_DOWN || args.touch_type == TouchEventType.TOUCH_MOVE_OVER ) {
 				
-				Tile_Selected ( touch, args, true );
+				Tile_Selected ( tile, args, true );
 				
 			}
 			else
 			if ( args.touch_type == TouchEventType.TOUCH_UP ) { 
 			
-				if ( selected_tiles.Contains ( touch ) ) {
+				if ( selected_tiles.Contains ( tile ) ) {
 					
 					if ( args.touch_type == TouchEventType.TOUCH_UP ) Selection_Touch_Up ( args.touch_id );
 				}
@@ -612,16 +611,16 @@ namespace Surge {
 				// A selecting finger that leaves an available tile starts a line from it. If the
 				// tile was not selected, the finger becomes a stray so a later line crossing can
 				// pick it up.
-				if ( selection_touches.Contains ( args.touch_id ) && touch.available ) {
+				if ( selection_touches.Contains ( args.touch_id ) && tile.available ) {
 					
-					drawing.Start_Draw ( TouchManager.Instance.Get_Touch ( args.touch_id ), touch );
-					if ( !touch.selected ) Stray_Touch ( args.touch_id );
+					drawing.Start_Draw ( TouchManager.Instance.Get_Touch ( args.touch_id ), tile );
+					if ( !tile.selected ) Stray_Touch ( args.touch_id );
 
 				}
 				else {
 					// A touch leaving a tile outside the selection cancels any delayed touch
 					// queued for that tile.
-					if ( Got_Delayed_Touch ( touch ) ) Remove_Delayed_Touch ( touch );
+					if ( Got_Delayed_Touch ( tile ) ) Remove_Delayed_Touch ( tile );
 					System.Console.WriteLine ( "out, ignore" );
 				}
 
@@ -638,7 +637,7 @@ namespace Surge {
 				// area and only while a selection is in progress.
 				if ( touch.hit_on_touch == false ) {
 					
-					Vector2 local_pos = game_display.main_container.Get_Touch_Position_Local ( args.touch_id );
+					Vector2 local_pos = ui_display.main_container.Get_Touch_Position_Local ( args.touch_id );
 					if ( Is_In_Tile_Area ( local_pos ) ) {
 						if ( selection_touches.Count > 0 ) {
 							Stray_Touch ( args.touch_id );
@@ -703,9 +702,9 @@ namespace Surge {
 							
 							start = drawing.Info_For_Line ( args.touch_id ).start_tile;
 							
-							bool need_to_select_line_start = ( start == null ) ? true : false;
+							bool need_to_select_line_start = start == null;
 							if ( start != null ) {
-								need_to_select_line_start = start.selected ? true : false;
+								need_to_select_line_start = start.selected;
 								if ( tile.selected ) {
 									Select_Tile ( start );
 								}
@@ -832,7 +831,7 @@ namespace Surge {
 				tile.emitter.Emit_String( selected_tiles.Count.ToString(), false, -1, false, white, null, null, true, uint.MaxValue, -1 );
 				tile.emitter.text_velocity_y = vy;
 				
-				float pitch = JMath.Clamp ( JMath.Map ( (float)selected_tiles.Count, 1, 6, 1, 2 ), 1, 2 );
+				float pitch = JMath.Clamp ( JMath.Map ( selected_tiles.Count, 1, 6, 1, 2 ), 1, 2 );
 				int id = SoundDefinitions.ID_CONNECTION;
 				if ( tile.type == TileType.NORMAL ) {
 					if ( vent_report[tile.colour_id] == 1 ) id = SoundDefinitions.ID_CONNECTION_SUPER;
@@ -1173,11 +1172,11 @@ namespace Surge {
 			
 			// The positions are written every frame, so the displays snap back to 0 once the shake
 			// ends.
-			ui_display.main_container.PositionX = x;
-			ui_display.main_container.PositionY = y;
-			
 			game_display.main_container.PositionX = x;
 			game_display.main_container.PositionY = y;
+			
+			ui_display.main_container.PositionX = x;
+			ui_display.main_container.PositionY = y;
 			
 		}
 		
@@ -1277,7 +1276,7 @@ namespace Surge {
 				
 				if ( block_tut.Need_To_Show ( report ) ) {
 					block_tut.Show_Tutorials ( report );
-					game_display.main_container.Add_Child ( block_tut.container );
+					ui_display.main_container.Add_Child ( block_tut.container );
 				}
 				else {
 					timer_on_anim = false;
@@ -1346,9 +1345,7 @@ namespace Surge {
 			
 			star_selector.End_Selection();
 			
-			int id = star_selector.selected_id;
-			
-			tile_dropper.Set_Star_Block ( id );		
+			tile_dropper.Set_Star_Block ( star_selector.selected_id );		
 			tile_dropper.Drop_Tiles ( 0, true );		
 
 		}
@@ -1440,7 +1437,7 @@ namespace Surge {
 		
 		private void Handle_Block_Tut_Done( object sender, EventArgs e ) {
 			
-			game_display.main_container.Remove_Child ( block_tut.container );
+			ui_display.main_container.Remove_Child ( block_tut.container );
 			if ( timer_on_anim ) {
 				timer_on_anim = false;
 				timer.New_Round();
