@@ -236,7 +236,7 @@ namespace Online
 				// The body is read in chunks of up to 1024 bytes into one buffer. Each chunk is
 				// appended before the next read starts.
 				m_state = State.READING;
-				IAsyncResult result = stream.BeginRead(m_readBuffer, 0, MAX_READ_SIZE, new AsyncCallback(read_complete), stream);
+				stream.BeginRead(m_readBuffer, 0, MAX_READ_SIZE, new AsyncCallback(read_complete), stream);
 			}
 			catch (WebException we)
 			{
@@ -253,12 +253,12 @@ namespace Online
 			Stream stream = (Stream)ar.AsyncState;
 			try
 			{
-				int n = stream.EndRead(ar);
-				if(n > 0)
+				int bytesRead = stream.EndRead(ar);
+				if(bytesRead > 0)
 				{
 					// Decoded as ASCII, so bytes outside ASCII are not preserved.
-					m_responseString += System.Text.Encoding.ASCII.GetString(m_readBuffer, 0, n);
-					IAsyncResult result = stream.BeginRead(m_readBuffer, 0, MAX_READ_SIZE, new AsyncCallback(read_complete), stream);
+					m_responseString += System.Text.Encoding.ASCII.GetString(m_readBuffer, 0, bytesRead);
+					stream.BeginRead(m_readBuffer, 0, MAX_READ_SIZE, new AsyncCallback(read_complete), stream);
 				}
 				else 
 				{
