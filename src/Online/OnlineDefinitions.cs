@@ -381,15 +381,15 @@ namespace Online
 			{
 				using (System.Xml.XmlReader xmlStream = System.Xml.XmlReader.Create(new StringReader(responseString)))
 				{
-					response r = (response)ser.Deserialize(xmlStream);
+					response reply = (response)ser.Deserialize(xmlStream);
 					// A result of 0 means success. Any other value is cast to Errors and handled
 					// as a failure.
-					if (r.result == 0)
+					if (reply.result == 0)
 					{
-						device_ID = r.deviceID;
+						device_ID = reply.deviceID;
 					}
 					else
-						handleError((Errors)r.result, r.error);
+						handleError((Errors)reply.result, reply.error);
 				}
 			}
 			catch (Exception e)
@@ -441,15 +441,15 @@ namespace Online
 			{
 				using (System.Xml.XmlReader xmlStream = System.Xml.XmlReader.Create(new StringReader(responseString)))
 				{
-					response r = (response)ser.Deserialize(xmlStream);
-					m_banned = r.banned != 0;
-					if (r.result != 0)
+					response reply = (response)ser.Deserialize(xmlStream);
+					m_banned = reply.banned != 0;
+					if (reply.result != 0)
 					{
-						handleError((Errors)r.result, r.error);
+						handleError((Errors)reply.result, reply.error);
 						
 						// 201 marks the device id as rejected, which makes the manager register a
 						// new one.
-						if (r.result == 201)
+						if (reply.result == 201)
 							m_invalidDevice = true;
 					}
 				}
