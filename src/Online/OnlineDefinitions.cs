@@ -449,7 +449,7 @@ namespace Online
 						
 						// 201 marks the device id as rejected, which makes the manager register a
 						// new one.
-						if (reply.result == 201)
+						if (reply.result == (int)Errors.INVALID_DEVICEID)
 							m_invalidDevice = true;
 					}
 				}
