@@ -154,8 +154,8 @@ namespace Online
 			}
 			else
 			{
-				SignIn si = new SignIn(device_id);
-				activity_manager.Add_Transaction(si, true);
+				SignIn signin = new SignIn(device_id);
+				activity_manager.Add_Transaction(signin, true);
 			}
 		
 		}
@@ -178,9 +178,9 @@ namespace Online
 
 		void Load_Device_ID()
 		{
-			Settings.SaveData sd = Settings.ReadXml();
-			if (sd != null)
-				device_id = sd.deviceID;
+			Settings.SaveData save_data = Settings.ReadXml();
+			if (save_data != null)
+				device_id = save_data.deviceID;
 		}
 		
 		void New_Device_ID(string id)
