@@ -51,10 +51,10 @@ namespace Online
 						current_transaction = null;
 						if (transaction_queue.Count > 0)
 						{
-							Transaction t = transaction_queue[0];
+							Transaction next = transaction_queue[0];
 							transaction_queue.RemoveAt(0);
 						
-							Load(t);
+							Load(next);
 						}
 						else
 						{
