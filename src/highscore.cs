@@ -2,8 +2,8 @@ using System.Xml.Serialization;
 using Online;
 
 /// <summary>
-/// Each entry of a GetScores reply is deserialised into this class, so the field names must match
-/// the element names.
+/// A leaderboard entry outside the Online namespace. The replies of GetScores and the other
+/// transactions are read into Online.highscore instead, which that namespace finds first.
 /// </summary>
 public class highscore
 {
