@@ -236,7 +236,7 @@ namespace Online
 				// The body is read in chunks of up to 1024 bytes into one buffer. Each chunk is
 				// appended before the next read starts.
 				m_state = State.READING;
-				IAsyncResult result = stream.BeginRead(m_readBuffer, 0, MAX_READ_SIZE, new AsyncCallback(read_complete), stream);
+				stream.BeginRead(m_readBuffer, 0, MAX_READ_SIZE, new AsyncCallback(read_complete), stream);
 			}
 			catch (WebException we)
 			{
@@ -253,12 +253,12 @@ namespace Online
 			Stream stream = (Stream)ar.AsyncState;
 			try
 			{
-				int n = stream.EndRead(ar);
-				if(n > 0)
+				int bytesRead = stream.EndRead(ar);
+				if(bytesRead > 0)
 				{
 					// Decoded as ASCII, so bytes outside ASCII are not preserved.
-					m_responseString += System.Text.Encoding.ASCII.GetString(m_readBuffer, 0, n);
-					IAsyncResult result = stream.BeginRead(m_readBuffer, 0, MAX_READ_SIZE, new AsyncCallback(read_complete), stream);
+					m_responseString += System.Text.Encoding.ASCII.GetString(m_readBuffer, 0, bytesRead);
+					stream.BeginRead(m_readBuffer, 0, MAX_READ_SIZE, new AsyncCallback(read_complete), stream);
 				}
 				else 
 				{
@@ -381,15 +381,15 @@ namespace Online
 			{
 				using (System.Xml.XmlReader xmlStream = System.Xml.XmlReader.Create(new StringReader(responseString)))
 				{
-					response r = (response)ser.Deserialize(xmlStream);
+					response reply = (response)ser.Deserialize(xmlStream);
 					// A result of 0 means success. Any other value is cast to Errors and handled
 					// as a failure.
-					if (r.result == 0)
+					if (reply.result == 0)
 					{
-						device_ID = r.deviceID;
+						device_ID = reply.deviceID;
 					}
 					else
-						handleError((Errors)r.result, r.error);
+						handleError((Errors)reply.result, reply.error);
 				}
 			}
 			catch (Exception e)
@@ -441,15 +441,15 @@ namespace Online
 			{
 				using (System.Xml.XmlReader xmlStream = System.Xml.XmlReader.Create(new StringReader(responseString)))
 				{
-					response r = (response)ser.Deserialize(xmlStream);
-					m_banned = r.banned != 0;
-					if (r.result != 0)
+					response reply = (response)ser.Deserialize(xmlStream);
+					m_banned = reply.banned != 0;
+					if (reply.result != 0)
 					{
-						handleError((Errors)r.result, r.error);
+						handleError((Errors)reply.result, reply.error);
 						
 						// 201 marks the device id as rejected, which makes the manager register a
 						// new one.
-						if (r.result == 201)
+						if (reply.result == (int)Errors.INVALID_DEVICEID)
 							m_invalidDevice = true;
 					}
 				}
